@@ -1,0 +1,34 @@
+using MailBee.Security;
+
+
+namespace de.solleNix.Mail
+{
+    /// <summary>
+    /// Converts the library's enums to MailBee enums by numeric value, so the two sets of members
+    /// must stay in the same numeric order.
+    /// </summary>
+    public class MailBeeEnumConverter
+    {
+
+        public static MailBee.Security.SslStartupMode ToSslStartupMode(de.solleNix.Mail.SslStartupMode value)
+        {
+            // A value equal to MailBee's UseStartTls is mapped to OnConnect, so STARTTLS can never
+            // be selected through this method.
+            if ((int)value == (int)MailBee.Security.SslStartupMode.UseStartTls)
+            {
+                return MailBee.Security.SslStartupMode.OnConnect;
+            }
+            return (MailBee.Security.SslStartupMode)value;
+        }
+
+        public static MailBee.Security.SecurityProtocol ToSecurityProtocol(de.solleNix.Mail.SecurityProtocol value)
+        {
+            return (MailBee.Security.SecurityProtocol)value;
+        }
+
+        public static MailBee.AuthenticationMethods ToAuthenticationMethods(de.solleNix.Mail.AuthenticationMethods value)
+        {
+            return (MailBee.AuthenticationMethods)value;
+        }
+    }
+}

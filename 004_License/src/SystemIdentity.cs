@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using com.softwarekey.Client.Licensing;
+using com.softwarekey.Client.Utils;
+using Microsoft.Win32;
+
+internal static class SystemIdentity
+{
+    private static string cachedLocation = "";
+
+    internal static AuthorEncryptionKey GetAuthorEncryptionKey()
+    {
+        return SingletonHolder215.aup(SingletonHolder213.aul(), SingletonHolder214.aun(), false);
+    }
+
+    private static string GetPrimaryKeyText()
+    {
+        return ResourceStrings.wf(31875);
+    }
+
+    private static string GetSecondaryKeyText()
+    {
+        return ResourceStrings.wf(32066);
+    }
+
+    internal static int GetSystemFlags()
+    {
+        return SingletonHolder216.aur();
+    }
+
+    private static int GetDefaultLimit()
+    {
+        return DataAccessor.GetInt(30);
+    }
+
+    internal static string GetSystemFingerprint()
+    {
+        return SingletonHolder218.auv(SingletonHolder217.aut());
+    }
+
+    internal static List<RegistryAlias> GetSystemIdentifiers()
+    {
+        return SingletonHolder219.aux();
+    }
+
+    private static List<RegistryAlias> GetRegistryAliases()
+    {
+        RegistryAlias[] collection = new RegistryAlias[1];
+        collection[0] = SingletonHolder220.auz(ResourceStrings.wf(29988), SingletonHolder029.agg(), true, (RegistryHive)DataAccessor.GetInt(31), "SOFTWARE\\Microsoft\\Cryptography\\MachineGuid");
+        return new List<RegistryAlias>(collection);
+    }
+
+    private static string GetFingerprintText()
+    {
+        return SingletonHolder223.avf(SingletonHolder222.avd(SingletonHolder217.aut()));
+    }
+
+    internal static string GetMachineId()
+    {
+        return SingletonHolder224.avh();
+    }
+
+    private static string GetDataLocation()
+    {
+        if (SingletonHolder114.amu(cachedLocation))
+        {
+            return SingletonHolder130.aob(SingletonHolder225.avj(), ResourceStrings.wf(30173));
+        }
+        return cachedLocation;
+    }
+
+    internal static int GetIdentifierCount()
+    {
+        return SingletonHolder226.avl();
+    }
+
+    private static int GetLastIndex()
+    {
+        return SingletonHolder227.avn(SingletonHolder032.agm()) - 1;
+    }
+
+    internal static int GetIdentifierLength()
+    {
+        return SingletonHolder228.avp();
+    }
+
+    internal static List<SystemIdentifierAlgorithm> GetIdentifierAlgorithms()
+    {
+        return SingletonHolder231.avv();
+    }
+}
