@@ -1,0 +1,18 @@
+using System;
+
+namespace paperCMD.Example
+{
+    /// <summary>One short example per library group: mono Example.exe mail|scan|license ...</summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                default:
+                    Console.WriteLine("usage: Example.exe mail HOST PORT | scan SETTINGFILE | license");
+                    return 1;
+            }
+        }
+    }
+}
