@@ -98,7 +98,10 @@ namespace de.solleNix.paperCMD.Api
                     clonedBitmap.UnlockBits(bitmapData2);
                 }
 
-                clonedBitmap.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                // Mono's GDI+ writes TIFF files without a resolution and reads them back as 0 dpi,
+                // which SetResolution refuses.
+                if (bitmap.HorizontalResolution > 0 && bitmap.VerticalResolution > 0)
+                    clonedBitmap.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
                 return clonedBitmap;
             }
             finally

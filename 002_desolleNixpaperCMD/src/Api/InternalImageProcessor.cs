@@ -15,7 +15,7 @@ namespace de.solleNix.paperCMD.Api
     /// release them. Failing calls return 0, an empty result or InvalidParameter and record that
     /// status in lastStatus.
     /// </summary>
-    internal sealed class InternalImageProcessor : IImageProcessor, IDisposable, IImageProcessorPlus
+    internal sealed class InternalImageProcessor : IImageProcessor, IDisposable
     {
         #region Private fields
 
@@ -212,7 +212,7 @@ namespace de.solleNix.paperCMD.Api
                 lastStatus = PictureStatus.InvalidParameter;
                 return 0;
             }
-            return img.BitDepth;
+            return (int)img.BitDepth;
         }
 
         public float GetVerticalResolution(int imageId)

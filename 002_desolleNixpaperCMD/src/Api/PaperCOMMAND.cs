@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Diagnostics;
+using de.solleNix.paperCMD.Api.Common;
+using de.solleNix.paperCMD.Core;
 
 
 namespace de.solleNix.paperCMD.Api
@@ -45,8 +47,6 @@ namespace de.solleNix.paperCMD.Api
 		private bool blnRemoveMarkers;
 
 		private PaperCMDSetting Setting;
-
-		private IOCRSetting OCRSetting;
 
 		private int intScanLineCount;
 		private int[] pixelWeights;
@@ -336,7 +336,7 @@ namespace de.solleNix.paperCMD.Api
 				}
 				// In debug mode every non-marker pixel that is checked is painted into the page
 				// image, so debug runs change the image.
-				if (Setting.Debug) ip.SetPixel(imageId, x, y, Color.Red);
+				if (Setting.WriteLog) ip.PixelSetColor(imageId, x, y, Color.Red);
 				if (found > 0) return found;
 				found = 0;
 			}
@@ -355,7 +355,7 @@ namespace de.solleNix.paperCMD.Api
 					if (found == 0) found = y;
 					continue;
 				}
-				if (Setting.Debug) ip.SetPixel(imageId, x, y, Color.Blue);
+				if (Setting.WriteLog) ip.PixelSetColor(imageId, x, y, Color.Blue);
 				if (found > 0) return found;
 				found = 0;
 			}
@@ -365,7 +365,7 @@ namespace de.solleNix.paperCMD.Api
 		/// <summary>
 		/// Hauptanalysefunktion - analysiert einen enzelnen Markenbereich eines Zettels
 		/// </summary>
-		public void AnalyseArea (int AreaNumber, ref PageResult Result)
+		internal void AnalyseArea (int AreaNumber, ref PageResult Result)
 		{
 			int xStart = 0, xEnd = 0, xStep = 0, yStart = 0, yEnd = 0, yStep = 0;
 			int start = 0;
@@ -398,7 +398,7 @@ namespace de.solleNix.paperCMD.Api
 						contour = PointSearch(x, i, intMargin, 4, ref start, ref cursor, true);
 						if (contour.Count >= minPoints && contour.Count <= intMaxContourPoints) {
 							offset = EmbeddedData.GetInt(16);
-							Crossmarker(contour, out corners, out width, out height, out angle, Setting.Debug);
+							Crossmarker(contour, out corners, out width, out height, out angle, Setting.WriteLog);
 							// The float division keeps a height of 0 from throwing. It yields
 							// Infinity, which passes the ratio test.
 							if ((float)width / height > lngMinRatio) {
@@ -418,14 +418,14 @@ namespace de.solleNix.paperCMD.Api
 											// The marker is recorded as soon as its size, angle
 											// and darkness fit, before the colour check. Colour
 											// only decides whether it is painted out.
-											Result.AddMarker((byte)AreaNumber, box);
+											Result.SetResult((byte)AreaNumber, box);
 											int[] markerColors = Setting.MarkerConfig.Area[(byte)AreaNumber].MarkerColor;
 											// Without configured colours for this area, the marker
 											// stays recorded but is never removed.
 											if (markerColors == null) break;
 											for (int c = 0; c < markerColors.Length; c += 1) {
 												int color = markerColors[c];
-												if (Setting.ColorDefinitions[color].Accel.Match(maincolor.R, maincolor.G, maincolor.B)) {
+												if (Setting.ValidColors[color].Accel.GetSimilarRGB(maincolor.R, maincolor.G, maincolor.B)) {
 													hit = true;
 													SetRectangleFree(corners, true);
 													break;
@@ -457,7 +457,7 @@ namespace de.solleNix.paperCMD.Api
 						if (contour.Count >= minPoints && contour.Count <= intMaxContourPoints) {
 							offset = EmbeddedData.GetInt(16);
 							bool execute = false;
-							execute = Setting.Debug;
+							execute = Setting.WriteLog;
 							Crossmarker(contour, out corners, out width, out height, out angle, execute);
 							if ((float)width / height > lngMinRatio) {
 								// Vertical lines accept an exact angle value or one of two angle
@@ -472,12 +472,12 @@ namespace de.solleNix.paperCMD.Api
 											box.red = maincolor.R;
 											box.green = maincolor.G;
 											box.blue = maincolor.B;
-											Result.AddMarker((byte)AreaNumber, box);
+											Result.SetResult((byte)AreaNumber, box);
 											int[] markerColors = Setting.MarkerConfig.Area[(byte)AreaNumber].MarkerColor;
 											if (markerColors == null) break;
 											for (int c = 0; c < markerColors.Length; c += 1) {
 												int color = markerColors[c];
-												if (Setting.ColorDefinitions[color].Accel.Match(maincolor.R, maincolor.G, maincolor.B)) {
+												if (Setting.ValidColors[color].Accel.GetSimilarRGB(maincolor.R, maincolor.G, maincolor.B)) {
 													hit = true;
 													SetRectangleFree(corners, false);
 													break;
@@ -497,122 +497,9 @@ namespace de.solleNix.paperCMD.Api
 
 		private void DrawCross (List<Point> contour)
 		{
-			if (!Setting.Debug) return;
+			if (!Setting.WriteLog) return;
 			foreach (Point point in contour) {
-				ip.SetPixel(imageId, point.X, point.Y, Color.Lime);
-			}
-		}
-
-		/// <summary>
-		/// Sucht horizontal nach Markierungen.
-		/// </summary>
-		public void SearchHorizontal (ref PageResult Result)
-		{
-			int cursor = 0;
-			int minPoints = EmbeddedData.GetInt(15);
-			// A scan line count of 0 throws DivideByZeroException here.
-			int lineStep = intBmpHeight / intScanLineCount;
-			int offset = 0;
-			int xFrom = intMargin + intLineOffset;
-			int xTo = intBmpWidth - intMargin - intLineOffset;
-			int step = 1;
-			// Lines are scanned from the bottom row upward in steps of lineStep. For example, a
-			// height of 3000 with 10 lines gives rows 2999, 2699, 2399 and so on.
-			int line = intBmpHeight - 1;
-			List<Point> contour;
-			Point[] corners;
-			int width, height;
-			float angle;
-			long black;
-			Color maincolor;
-			string serienIndex;
-
-			while (line > 0) {
-				int x = 0;
-				int y = line;
-				int start = xFrom;
-				while (x > -1) {
-					x = GetXwithGreyValue(start, xTo, step, y, offset, true);
-					// With x at -1 this continue ends the inner loop, and the scan moves to the
-					// next line.
-					if (x <= -1) continue;
-					offset = 1;
-					contour = PointSearch(x, y, intMargin, 0, ref start, ref cursor, true);
-					if (contour.Count < minPoints) continue;
-					if (contour.Count > intMaxContourPoints) continue;
-					offset = EmbeddedData.GetInt(16);
-					Crossmarker(contour, out corners, out width, out height, out angle, false);
-					if (!((float)width / height > lngMinRatio)) continue;
-					if (!(angle > EmbeddedData.GetFloat(6) && angle < EmbeddedData.GetFloat(7) || angle > EmbeddedData.GetFloat(8) && angle < EmbeddedData.GetFloat(9))) continue;
-					if (height >= intMaxHeight) continue;
-					if (height <= intMinHeight) continue;
-					if (width >= intMaxWidth) continue;
-					if (width <= intMinWidth) continue;
-					RectangleBlackdots(corners, width, height, angle, out black, out maincolor);
-					if (!(black > width * height * lngMinBlackPercent)) continue;
-					serienIndex = "";
-					// Every candidate's serial string is added to the result, even short ones. The
-					// search stops only at the first string longer than 2 characters.
-					SerialNumberSearch(corners, out serienIndex, out maincolor);
-					Result.AddSerialNumber(serienIndex);
-					if (serienIndex.Length <= 2) continue;
-					return;
-				}
-				line -= lineStep;
-			}
-		}
-
-		/// <summary>
-		/// Sucht vertikal nach Markierungen.
-		/// </summary>
-		public void SearchVertical (ref PageResult Result)
-		{
-			int cursor = 0;
-			int minPoints = EmbeddedData.GetInt(15);
-			// The vertical search works like SearchHorizontal. It walks columns from the right
-			// edge leftward in steps of width / intScanLineCount.
-			int columnStep = intBmpWidth / intScanLineCount;
-			int offset = 0;
-			int yFrom = intMargin + intLineOffset;
-			int yTo = intBmpHeight - intMargin - intLineOffset;
-			int step = 1;
-			int column = intBmpWidth - 1;
-			List<Point> contour;
-			Point[] corners;
-			int width, height;
-			float angle;
-			long black;
-			Color maincolor;
-			Color serialColor;
-			string serienIndex;
-
-			while (column > 0) {
-				int y = 0;
-				int x = column;
-				int start = yFrom;
-				while (y > -1) {
-					y = GetYwithGreyValue(start, yTo, step, x, offset, true);
-					if (y <= -1) continue;
-					offset = 1;
-					contour = PointSearch(x, y, intMargin, 0, ref cursor, ref start, true);
-					if (contour.Count < minPoints || contour.Count > intMaxContourPoints) continue;
-					offset = EmbeddedData.GetInt(16);
-					Crossmarker(contour, out corners, out width, out height, out angle, false);
-					if (!((float)width / height > lngMinRatio)) continue;
-					if (!(angle == EmbeddedData.GetFloat(5) || (angle > EmbeddedData.GetFloat(10) && angle < EmbeddedData.GetFloat(11) || angle < EmbeddedData.GetFloat(12) && angle > EmbeddedData.GetFloat(13)))) continue;
-					if (height >= intMaxHeight) continue;
-					if (height <= intMinHeight) continue;
-					if (width >= intMaxWidth) continue;
-					if (width <= intMinWidth) continue;
-					RectangleBlackdots(corners, width, height, angle, out black, out maincolor);
-					if (!(black > width * height * lngMinBlackPercent)) continue;
-					serienIndex = "";
-					SerialNumberSearch(corners, out serienIndex, out serialColor);
-					Result.AddSerialNumber(serienIndex);
-					if (serienIndex.Length <= 2) continue;
-					return;
-				}
-				column -= columnStep;
+				ip.PixelSetColor(imageId, point.X, point.Y, Color.Lime);
 			}
 		}
 
@@ -694,8 +581,8 @@ namespace de.solleNix.paperCMD.Api
 			// In colour mode, a pixel is a marker pixel if any configured colour definition
 			// matches it.
 			if (useColors) {
-				foreach (ColorDefinition definition in Setting.ColorDefinitions) {
-					if (definition.Accel.Match(red, green, blue)) return true;
+				foreach (ColorDefinition definition in Setting.ValidColors) {
+					if (definition != null && definition.Accel.GetSimilarRGB(red, green, blue)) return true;
 				}
 				return false;
 			}
@@ -720,16 +607,16 @@ namespace de.solleNix.paperCMD.Api
 
 			RotatingCalipers calipers = new RotatingCalipers(hullPoints, hullPoints.Length);
 			Point[] rectangle;
-			calipers.GetMinimumRectangle(out rectangle);
+			calipers.GetSmallestRect(out rectangle);
 			if (debug) {
 				for (int i = 0; i < 4; i += 1) {
 					ip.DrawLine(imageId, rectangle[i].X, rectangle[i].Y, rectangle[(i + 1) % 4].X, rectangle[(i + 1) % 4].Y, 2, Color.Yellow, true);
 				}
 			}
-			calipers.GetCorners(out corners);
+			calipers.GetExtremesRect(out corners);
 
 			float rectHeight, rectWidth, rectAngle;
-			calipers.GetRectangleSize(out rectHeight, out rectWidth, out rectAngle);
+			calipers.GetGeometry(out rectHeight, out rectWidth, out rectAngle);
 			angle = rectAngle;
 			height = (int)Math.Round(rectHeight);
 			width = (int)Math.Round(rectWidth);
@@ -749,12 +636,12 @@ namespace de.solleNix.paperCMD.Api
 			// Clones the axis-aligned box between corners[0] and corners[2], then rotates it so
 			// the marker lies straight. The corners added by the rotation are filled white and so
 			// do not count as marker pixels.
-			int cloneId = ip.CreateClonedImageArea(imageId, corners[0].X, corners[0].Y, corners[2].X - corners[0].X, corners[2].Y - corners[0].Y);
-			ip.Rotate(cloneId, angle, Color.White);
+			int cloneId = ip.CreateClonedPictureImageArea(imageId, corners[0].X, corners[0].Y, corners[2].X - corners[0].X, corners[2].Y - corners[0].Y);
+			ip.RotateAngleBackColor(cloneId, angle, Color.White);
 			int cloneWidth = ip.GetWidth(cloneId);
 			int cloneHeight = ip.GetHeight(cloneId);
 
-			if (Setting.Debug) {
+			if (Setting.WriteLog) {
 				if (angle > EmbeddedData.GetFloat(10) && angle > EmbeddedData.GetFloat(11)) {
 					cloneWidth = cloneHeight;
 					cloneHeight = ip.GetWidth(cloneId);
@@ -770,7 +657,7 @@ namespace de.solleNix.paperCMD.Api
 				}
 				cloneWidth = ip.GetWidth(cloneId);
 				cloneHeight = ip.GetHeight(cloneId);
-				ip.DrawImage(cloneId, imageId, 0, 0, cloneWidth, cloneHeight, InterpolationMode.Default);
+				ip.DrawPictureImage(cloneId, imageId, 0, 0, cloneWidth, cloneHeight, InterpolationMode.Default);
 			}
 
 			IntPtr[] rows = ip.GetScanLines(cloneId);
@@ -801,7 +688,7 @@ namespace de.solleNix.paperCMD.Api
 						blue += row[index];
 						green += row[index + 1];
 						red += row[index + 2];
-						if (Setting.Debug) {
+						if (Setting.WriteLog) {
 							row[index] = (byte)EmbeddedData.GetInt(18);
 							row[index + 1] = (byte)EmbeddedData.GetInt(18);
 							row[index + 2] = (byte)EmbeddedData.GetInt(18);
@@ -810,7 +697,7 @@ namespace de.solleNix.paperCMD.Api
 				}
 			}
 
-			if (Setting.Debug) ip.DrawImage(cloneId, imageId, 0, 0, right - left, bottom - top, InterpolationMode.Default);
+			if (Setting.WriteLog) ip.DrawPictureImage(cloneId, imageId, 0, 0, right - left, bottom - top, InterpolationMode.Default);
 
 			// Avoids division by zero. With no marker pixels, maincolor becomes 0,0,0.
 			if (black == 0) black = 1;
@@ -915,10 +802,11 @@ namespace de.solleNix.paperCMD.Api
 			GetBoundingBox(corners, out left, out top, out right, out bottom);
 			// Grows the box by 3 pixels on each side so the marker's edge pixels are included.
 			int padding = 3;
-			left -= padding;
-			right += padding;
-			top -= padding;
-			bottom += padding;
+			// Kept within the page, so the box never reaches past a row or the last row.
+			left = Math.Max(0, left - padding);
+			right = Math.Min(intBmpWidth - 1, right + padding);
+			top = Math.Max(0, top - padding);
+			bottom = Math.Min(intBmpHeight - 1, bottom + padding);
 			int bytesPerPixel = intBmpBitsPerPixel / 8;
 
 			if (horizontal) {

@@ -170,6 +170,10 @@ namespace de.solleNix.paperCMD.Core
         public bool WriteLog { get; private set; }
         public bool EraseMarker { get; private set; }
         public System.Collections.Generic.List<ColorDefinition> ValidColors { get; private set; }
+        /// <summary>
+        /// Per area, the colour indices whose markers AnalyseArea paints out.
+        /// </summary>
+        internal AreaConfig MarkerConfig { get; set; }
         #endregion
 
         #region Constructor
