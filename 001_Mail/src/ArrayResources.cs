@@ -30,7 +30,7 @@ internal sealed class ArrayResources
 
         private ResourceTables()
         {
-            System.IO.Stream stream = w.fw(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourceTables.resourceNameProvider()));
+            System.IO.Stream stream = StreamHelper.WrapStream(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourceTables.resourceNameProvider()));
             this.LoadTables(stream);
         }
 
@@ -93,7 +93,7 @@ internal sealed class ArrayResources
         {
             MemoryStream memoryStream = new MemoryStream(es);
             BinaryFormatter formatter = new BinaryFormatter();
-            Stream serializationStream = w.fw(memoryStream);
+            Stream serializationStream = StreamHelper.WrapStream(memoryStream);
             try
             {
                 return (Array)formatter.Deserialize(serializationStream);
