@@ -1,17 +1,16 @@
 namespace de.solleNix.paperCMD.Api.Usage.KI
 {
     /// <summary>
-    /// One answer option from the chat-completion response; the fields are private and filled by
-    /// deserialization.
+    /// One answer option from the chat-completion response, filled by deserialization.
     /// </summary>
     internal sealed class Choice
     {
         public Message get_message()
         {
-            return message;
+            return Message;
         }
 
-        private Message message;
+        public Message Message { get; set; }
 
         private string finish_reason = string.Empty;
 

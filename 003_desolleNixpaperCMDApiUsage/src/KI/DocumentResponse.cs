@@ -13,11 +13,11 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
 
         private string created = string.Empty;
 
-        private List<Choice> choices;
+        public List<Choice> Choices { get; set; }
 
         public List<Choice> get_choices()
         {
-            return choices;
+            return Choices;
         }
     }
 }

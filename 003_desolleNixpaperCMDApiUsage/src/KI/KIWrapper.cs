@@ -46,15 +46,13 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
             // The server value must include the scheme, because the port is appended right after
             // it.
             RestClient restClient = new RestClient($"{RequestSetting.KiServerSetting.Server}:{RequestSetting.KiServerSetting.Port}");
-            // The prompt is placed inside a JSON string literal by hand, so line breaks become
-            // spaces and double quotes are escaped. Backslashes and other control characters are
-            // not escaped.
-            string requestText = RequestSetting.Prompt.Replace("\r\r\n", " ").Replace("\r\n", " ").Replace("\n", " ").Replace("\"", "\\\"");
+            string requestText = EscapePrompt(RequestSetting.Prompt);
 
             string request = CreateJsonRequest(imageBytes, requestText);
 
-            // The key comes from the credentials dialog on every call. If no dialog is returned
-            // the key is empty, and the server then rejects the call as unauthorized.
+            // The key handed to the constructor comes through the credentials dialog on every call.
+            // If no dialog is returned the key is empty, and the server then rejects the call as
+            // unauthorized.
             IRestRequest restRequest = CreateRestRequest(GetPassword()).AddParameter(
         "application/json", request, ParameterType.RequestBody);
             var resultKI = restClient.Post<DocumentResponse>(restRequest);
@@ -106,7 +104,7 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
         private string GetPassword()
         {
             Setting.KIServerSetting setting = RequestSetting.KiServerSetting;
-            CredentialsDialog dialog = CredentialsDialog.GetPassword(false, string.Empty, setting.Server, setting.Port, setting.Identifier);
+            CredentialsDialog dialog = CredentialsDialog.GetPassword(false, initPassword, setting.Server, setting.Port, setting.Identifier);
 
             if (dialog == null)
             {
@@ -127,6 +125,14 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
         }
         private static HttpStatusCode ToManyRequests = (HttpStatusCode)429;
 
+        /// <summary>
+        /// The prompt is placed inside a JSON string literal by hand, so line breaks become spaces
+        /// and backslashes and double quotes are escaped. Other control characters are not escaped.
+        /// </summary>
+        private static string EscapePrompt(string prompt)
+        {
+            return prompt.Replace("\r\r\n", " ").Replace("\r\n", " ").Replace("\n", " ").Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
 
         /// <summary>
         /// The image is sent as a base64 data URL labelled JPEG, whatever format the bytes really
@@ -162,10 +168,6 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
 }}";
         }
 
-        /// <summary>
-        /// Here the prompt is inserted as it is, without the escaping QueryKI does, so quotes or
-        /// line breaks in it can make the JSON invalid.
-        /// </summary>
         private string CreateConnectJsonRequest()
         {
             return $@"{{
@@ -176,13 +178,13 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
             ""content"": [
                 {{
                     ""type"": ""text"",
-                    ""content"": ""You are a helpful assistant""
+                    ""text"": ""You are a helpful assistant""
                 }}
             ]
         }},
         {{
             ""role"": ""user"",
-            ""content"": ""{RequestSetting.Prompt}""
+            ""content"": ""{EscapePrompt(RequestSetting.Prompt)}""
         }}
     ],
     ""max_tokens"": 4096

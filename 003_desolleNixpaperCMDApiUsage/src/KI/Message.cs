@@ -7,11 +7,11 @@ namespace de.solleNix.paperCMD.Api.Usage.KI
     {
         private string role = string.Empty;
 
-        private string content = string.Empty;
+        public string Content { get; set; } = string.Empty;
 
         public string get_content()
         {
-            return content;
+            return Content;
         }
     }
 }
