@@ -224,7 +224,7 @@ namespace de.solleNix.paperCMD.Api.Usage
                 logger.Error("NewPDF with PdfConformance: {0} failed with Status: {1}", PdfConformance.PDF, pdf.GetStat());
             }
 
-            var f = this.AssignedSplitterIndexToFilings.Filings.FirstOrDefault(filing => filing.FileHandling.FileType != FileType.pdf && filing.FileHandling.FileType != FileType.none);
+            var f = this.AssignedSplitterIndexToFilings.Filings.FirstOrDefault(filing => filing.FileHandling.FileType != FileType.Pdf && filing.FileHandling.FileType != FileType.None);
             var compression = FileCompression.Zip;
             if (f != null)
             {
@@ -276,7 +276,7 @@ namespace de.solleNix.paperCMD.Api.Usage
             try
             {
                 parentPdf = this.CreateParentPdf();
-                ocredDocuments = new List<OcredDocument>() { new OcredDocument(OCRLanguage.NONE, parentPdf) };
+                ocredDocuments = new List<OcredDocument>() { new OcredDocument(OCRLanguage.None, parentPdf) };
             }
             catch (Exception ex)
             {

@@ -451,7 +451,7 @@ namespace de.solleNix.paperCMD.Api.Usage
                 // gives about 11.81.
                 var hres = gdp.GetVerticalResolution(imageId) / 25.4f;
 
-                foreach (var setting in barcodeRecognitionSettings.Where(s => s.BarcodeType != BarcodeType.None))
+                foreach (var setting in barcodeRecognitionSettings.Where(s => s.BarcodeType != BarcodeReaderType.None))
                 {
                     var area = setting.SearchArea;
                     // The search area is a fraction of the page, for example Left 0.5 on a 2480

@@ -201,7 +201,7 @@ namespace de.solleNix.paperCMD.Api.Usage
             var splittedResult = stringBuilder.ToString().Split('\r')[0];
 
             {
-                if (ocrSetting.OcrTextReplacements == OCRTextReplacements.DoNothing)
+                if (ocrSetting.OcrTextReplacements == OCRTextReplacements.None)
                 {
                     return splittedResult;
                 }

@@ -500,7 +500,7 @@ namespace de.solleNix.paperCMD.Api.Usage
 
             float desiredResolution = Filing.FilingSetting.TopDownSetting.Resolution;
             // The setting is a percentage and is turned into a fraction: 50 gives 0.5.
-            float threshold = 0.01f * Filing.FilingSetting.TopDownSetting.Threshold;
+            float threshold = 0.01f * Filing.FilingSetting.TopDownSetting.Threshhold;
             var colorFormat = Filing.FilingSetting.TopDownSetting.ColorFormat;
 
             int clonedPageImageId = gdp.CreateClonedGdPictureImage(imageId);
@@ -520,16 +520,16 @@ namespace de.solleNix.paperCMD.Api.Usage
         }
 
         /// <summary>
-        /// OriginalFormat leaves the image as is, BlackWhite binarizes with the threshold, and
+        /// TrueColor leaves the image as is, BlackAndWhite binarizes with the threshold, and
         /// every other format becomes 8-bit grayscale.
         /// </summary>
         private GdPictureStatus ChangeColorFormat(ColorFormat colorFormat, int clonedPageImageId, float threshold)
         {
-            if (colorFormat == ColorFormat.OriginalFormat)
+            if (colorFormat == ColorFormat.TrueColor)
             {
                 return GdPictureStatus.OK;
             }
-            else if (colorFormat == ColorFormat.BlackWhite)
+            else if (colorFormat == ColorFormat.BlackAndWhite)
             {
                 return gdp.ConvertTo1BppSauvola(clonedPageImageId, (float)threshold);
             }

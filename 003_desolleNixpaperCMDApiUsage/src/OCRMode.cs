@@ -7,6 +7,7 @@ namespace de.solleNix.paperCMD.Api.Usage
     {
         Slow,
         Fast,
-        Fastest
+        Fastest,
+        Auto
     }
 }

@@ -83,6 +83,48 @@ namespace de.solleNix.paperCMD.Api.Usage
         private readonly AssignedFor[] markerAssigned;
         private readonly bool splitByEachPage;
 
+        /// <summary>
+        /// Takes the run's settings from the processing setting and 002's detection setting, builds
+        /// the validators, subscribes its own document handlers and sets up both chains.
+        /// </summary>
+        public ResultProcessor(ProcessingSetting processingSetting, Api.Setting.Setting apiSetting, GdPictureImaging gdp,
+            ImageProcessor imageProcessor, string retryFolder, string localRetryFolder, string settingName)
+        {
+            this.processingSetting = processingSetting;
+            this.apiSetting = apiSetting;
+            this.gdp = gdp;
+            this.imageProcessor = imageProcessor;
+            this.retryFolder = retryFolder;
+            this.localRetryFolder = localRetryFolder;
+            this.settingName = settingName;
+            areaToSplitterIndexToFilings = processingSetting.AreaFilings.ToList();
+            // The not-recognized filing is the one a batch's unmarked first page goes to.
+            if (!areaToSplitterIndexToFilings.Any(a => a.ColorToFilings.SplitterIndex == AssignedFor.Recognized))
+            {
+                var recognized = new SplitterIndexToFilings { SplitterIndex = AssignedFor.Recognized };
+                recognized.Filings.Add(processingSetting.NotRecognizedFilingSetting);
+                areaToSplitterIndexToFilings.Add(new AreaToSplitterIndexToFilings { Area = -1, ColorToFilings = recognized });
+            }
+            ocrSettings = processingSetting.DocumentReferenceOcrSettings;
+            basenameSettings = processingSetting.BaseNamingSettings;
+            referenceValidationSettings = processingSetting.ReferenceValidationSettings;
+            barcodeRecognitionSettings = processingSetting.BarcodeRecognitionSettings;
+            splitByEachPage = processingSetting.SeparateEachPageAsDocument;
+            barcodeValidators = CreateBarcodeValidators(barcodeRecognitionSettings, processingSetting.ValidationSettings);
+            recognitionResultValidators = CreateRecognitionResultValidators(processingSetting.ResultValidationSettings);
+            markerAssigned = new[] { AssignedFor.NewDocument, AssignedFor.Index0, AssignedFor.CompletelyOnePage,
+                AssignedFor.Index1, AssignedFor.ContinueAfter, AssignedFor.Index2 };
+            // Counts the black pixels of a 1 bpp byte, where a 0 bit is black and 255 is white.
+            setBits = Enumerable.Range(0, 256).Select(b => Enumerable.Range(0, 8).Count(i => (b >> i & 1) == 0)).ToArray();
+            license = new PaperCMDLicense();
+            maxDegreeOfParallelismFromLicense = license.MaxNumberOfCores;
+            NewDocument += ResultProcessor_NewDocument;
+            NewPage += ResultProcessor_NewPage;
+            DocumentFinished += ResultProcessor_DocumentFinished;
+            SetupDataflow(maxDegreeOfParallelismFromLicense);
+            SetupDocumentProcessingDataFlow();
+        }
+
         private Dictionary<int, IValidator> CreateBarcodeValidators(List<BCRSetting> bcrSettings,
             List<IRecognitionResultValidationSetting> allValidationSettings)
         {

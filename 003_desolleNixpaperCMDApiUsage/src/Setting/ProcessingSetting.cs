@@ -203,12 +203,17 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
             this.NotRecognizedFilingSetting = filings.First(f => f.FilingName == NotRecognizedFilingName);
             this.LocalCacheFilingSetting = filings.First(f => f.FilingName == LocalCacheFilingName);
 
-            // Only ReferenceValidationSettings are resolved here; the failure filings of
-            // ResultValidationSettings are not set by this method.
             for(int i = 0; i < this.ReferenceValidationSettings.Count; i++)
             {
                 IDocumentReferenceValidationSetting refValidateSetting = this.ReferenceValidationSettings[i];
                 refValidateSetting.FailureFiling = filings.First(f => f.FilingName == refValidateSetting.ValidationFailureFilingName);
+            }
+            // Result validations are stored by identifier and failure filing name as well.
+            foreach (ResultValidationSetting resultValidationSetting in this.ResultValidationSettings)
+            {
+                resultValidationSetting.FailureFiling = filings.First(f => f.FilingName == resultValidationSetting.ValidationFailureFilingName);
+                if (resultValidationSetting.SettingIdentifiers.Count > 0)
+                    resultValidationSetting.Settings = resultValidationSetting.SettingIdentifiers.Select(id => this.ValidationSettings.First(v => v.Identifier == id)).ToList();
             }
         }
 

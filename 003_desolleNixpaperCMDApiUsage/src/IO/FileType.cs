@@ -1,0 +1,9 @@
+namespace de.solleNix.paperCMD.IO
+{
+    public enum FileType
+    {
+        None,
+        Pdf,
+        Tiff
+    }
+}
