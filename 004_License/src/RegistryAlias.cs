@@ -34,6 +34,19 @@ internal sealed class RegistryAlias
 		locationType = value;
 	}
 
+	internal string GetKeyPath() => keyPath;
+
+	/// <summary>
+	/// Reads each alias's library copy again from its store.
+	/// </summary>
+	internal static void RefreshAll(System.Collections.Generic.IEnumerable<RegistryAlias> aliases)
+	{
+		foreach (RegistryAlias current in aliases)
+		{
+			current.GetAlias().Read();
+		}
+	}
+
 	private void SetKeyPath(string value)
 	{
 		keyPath = value;

@@ -5,19 +5,19 @@ using Microsoft.Win32;
 
 internal static class SystemIdentity
 {
-    private static string cachedLocation = "";
+    internal static string cachedLocation = "";
 
     internal static AuthorEncryptionKey GetAuthorEncryptionKey()
     {
         return SingletonHolder215.aup(SingletonHolder213.aul(), SingletonHolder214.aun(), false);
     }
 
-    private static string GetPrimaryKeyText()
+    internal static string GetPrimaryKeyText()
     {
         return ResourceStrings.wf(31875);
     }
 
-    private static string GetSecondaryKeyText()
+    internal static string GetSecondaryKeyText()
     {
         return ResourceStrings.wf(32066);
     }
@@ -27,7 +27,7 @@ internal static class SystemIdentity
         return SingletonHolder216.aur();
     }
 
-    private static int GetDefaultLimit()
+    internal static int GetDefaultLimit()
     {
         return DataAccessor.GetInt(30);
     }
@@ -42,14 +42,14 @@ internal static class SystemIdentity
         return SingletonHolder219.aux();
     }
 
-    private static List<RegistryAlias> GetRegistryAliases()
+    internal static List<RegistryAlias> GetRegistryAliases()
     {
         RegistryAlias[] collection = new RegistryAlias[1];
         collection[0] = SingletonHolder220.auz(ResourceStrings.wf(29988), SingletonHolder029.agg(), true, (RegistryHive)DataAccessor.GetInt(31), "SOFTWARE\\Microsoft\\Cryptography\\MachineGuid");
         return new List<RegistryAlias>(collection);
     }
 
-    private static string GetFingerprintText()
+    internal static string GetFingerprintText()
     {
         return SingletonHolder223.avf(SingletonHolder222.avd(SingletonHolder217.aut()));
     }
@@ -59,7 +59,7 @@ internal static class SystemIdentity
         return SingletonHolder224.avh();
     }
 
-    private static string GetDataLocation()
+    internal static string GetDataLocation()
     {
         if (SingletonHolder114.amu(cachedLocation))
         {
@@ -73,7 +73,7 @@ internal static class SystemIdentity
         return SingletonHolder226.avl();
     }
 
-    private static int GetLastIndex()
+    internal static int GetLastIndex()
     {
         return SingletonHolder227.avn(SingletonHolder032.agm()) - 1;
     }

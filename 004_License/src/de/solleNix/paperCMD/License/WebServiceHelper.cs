@@ -18,6 +18,9 @@ namespace de.solleNix.paperCMD.License
 
         private NetworkCredential proxyCredentials;
 
+        // The endpoints below are relative; they resolve against the licence server's address.
+        private static readonly Uri serverAddress = new Uri(System.Configuration.ConfigurationManager.AppSettings["LicenseServerUrl"] ?? "http://127.0.0.1/");
+
         #region Properties
         /// <summary>
         /// Gets the license error.
@@ -26,6 +29,8 @@ namespace de.solleNix.paperCMD.License
         {
             return licenseError;
         }
+
+        internal com.softwarekey.Client.Licensing.LicenseError LastError => GetLicenseError();
         #endregion
 
         /// <summary>
@@ -125,7 +130,7 @@ namespace de.solleNix.paperCMD.License
         internal XmlActivationService GetActivationService()
         {
             SoapHttpClientProtocol soapHttpClientProtocol = new XmlActivationService();
-            soapHttpClientProtocol.Url = "LicenseManager/XmlActivationService.asmx";
+            soapHttpClientProtocol.Url = new Uri(serverAddress, "LicenseManager/XmlActivationService.asmx").AbsoluteUri;
             if (!ApplyProxy(ref soapHttpClientProtocol))
             {
                 return null;
@@ -139,7 +144,7 @@ namespace de.solleNix.paperCMD.License
         internal XmlLicenseFileService GetLicenseFileService()
         {
             SoapHttpClientProtocol soapHttpClientProtocol = new XmlLicenseFileService();
-            soapHttpClientProtocol.Url = "PaperCMD/XmlLicenseFileService.asmx";
+            soapHttpClientProtocol.Url = new Uri(serverAddress, "PaperCMD/XmlLicenseFileService.asmx").AbsoluteUri;
             if (!ApplyProxy(ref soapHttpClientProtocol))
             {
                 return null;

@@ -1,0 +1,7 @@
+internal static class AliasCache
+{
+    internal static void aaj(string location)
+    {
+        SystemIdentity.cachedLocation = location;
+    }
+}

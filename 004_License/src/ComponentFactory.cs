@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+internal static class ComponentFactory
+{
+    internal static IContainer ade()
+    {
+        return new Container();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal static class KeyDisposer
+{
+    internal static void acl(IDisposable disposable)
+    {
+        disposable.Dispose();
+    }
+}

@@ -1,0 +1,7 @@
+internal static class SingletonHolder213
+{
+    internal static string aul()
+    {
+        return SystemIdentity.GetPrimaryKeyText();
+    }
+}

@@ -1,0 +1,7 @@
+internal static class SingletonHolder214
+{
+    internal static string aun()
+    {
+        return SystemIdentity.GetSecondaryKeyText();
+    }
+}

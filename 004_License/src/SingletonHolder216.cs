@@ -1,0 +1,7 @@
+internal static class SingletonHolder216
+{
+    internal static int aur()
+    {
+        return SystemIdentity.GetDefaultLimit();
+    }
+}

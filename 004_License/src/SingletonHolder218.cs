@@ -1,0 +1,7 @@
+internal static class SingletonHolder218
+{
+    internal static string auv(string value)
+    {
+        return value.ToUpperInvariant();
+    }
+}

@@ -1,0 +1,7 @@
+internal static class SingletonHolder224
+{
+    internal static string avh()
+    {
+        return SystemIdentity.GetFingerprintText();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal static class SingletonHolder225
+{
+    internal static string avj()
+    {
+        return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+    }
+}

@@ -1,0 +1,7 @@
+internal static class SingletonHolder228
+{
+    internal static int avp()
+    {
+        return SystemIdentity.GetLastIndex();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal static class TypeHandleProvider
+{
+    internal static Type abr(RuntimeTypeHandle handle)
+    {
+        return Type.GetTypeFromHandle(handle);
+    }
+}
