@@ -115,7 +115,7 @@ namespace de.solleNix.Mail
             if (emailAttachment.IsEmailDocument || (emailAttachment?.FileName?.EndsWith(".msg") ?? false) || (emailAttachment?.FileName?.EndsWith("UNREADABLE") ?? false))
             {
                 var msg = new MailMessage();
-                msg.LoadMessage(emailAttachment.Content);
+                msg.LoadMessage(ConvertMsgToEml(emailAttachment.Content));
                 // The attachments are read from a clone because the original collection is cleared
                 // next and then rebuilt while iterating.
                 var msgAttachmentCollection = msg.Clone().Attachments;
@@ -135,10 +135,9 @@ namespace de.solleNix.Mail
                         {
                             filename = Path.ChangeExtension(filename, ".eml");
                         }
-                        // The nested message is first rebuilt with its own attachments converted,
-                        // and only then is the result converted to .eml, so the recursion reaches
-                        // every level of nesting.
-                        var data = ConvertMsgToEml(ConvertMsgToEml(atmnt));
+                        // The nested message is converted to .eml and rebuilt with its own
+                        // attachments converted, so the recursion reaches every level of nesting.
+                        var data = ConvertMsgToEml(atmnt);
                         msg.Attachments.Add(data, filename, atmnt.ContentID, null, null, options, MailTransferEncoding.None);
                     }
                     else
@@ -149,7 +148,7 @@ namespace de.solleNix.Mail
                     }
                 }
 
-                return ConvertMsgToEml(msg.GetMessageRawData());
+                return msg.GetMessageRawData();
             }
             else
             {
@@ -174,13 +173,12 @@ namespace de.solleNix.Mail
 
 
         /// <summary>
-        /// Same rebuild as the IEmailAttachment overload, but it returns raw MIME without a final
-        /// .eml conversion; the caller performs that step.
+        /// Same conversion and rebuild as the IEmailAttachment overload, for a nested attachment.
         /// </summary>
         private static byte[] ConvertMsgToEml(Attachment attachment)
         {
             var msg = new MailMessage();
-            msg.LoadMessage(attachment.GetData());
+            msg.LoadMessage(ConvertMsgToEml(attachment.GetData()));
             var msgAttachmentCollection = msg.Clone().Attachments;
             msg.Attachments.Clear();
             foreach (Attachment atmnt in msgAttachmentCollection)
@@ -197,7 +195,7 @@ namespace de.solleNix.Mail
                     {
                         filename = Path.ChangeExtension(filename, ".eml");
                     }
-                    var data = ConvertMsgToEml(ConvertMsgToEml(atmnt));
+                    var data = ConvertMsgToEml(atmnt);
                     msg.Attachments.Add(data, filename, atmnt.ContentID, null, null, options, MailTransferEncoding.None);
                 }
                 else

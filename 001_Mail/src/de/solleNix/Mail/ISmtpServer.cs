@@ -1,0 +1,9 @@
+namespace de.solleNix.Mail
+{
+    /// <summary>
+    /// An SMTP server.
+    /// </summary>
+    public interface ISmtpServer : IEmailServer
+    {
+    }
+}
