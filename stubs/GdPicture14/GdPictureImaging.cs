@@ -177,13 +177,7 @@ namespace GdPicture14
         /// <summary>An independent copy of the selected page as a bitmap; the caller owns it.</summary>
         public Bitmap GetBitmapFromGdPictureImage(int imageId)
         {
-            return Get(imageId, image =>
-            {
-                using (Bitmap view = image.Frame.View())
-                {
-                    return view.Clone(new Rectangle(0, 0, view.Width, view.Height), view.PixelFormat);
-                }
-            });
+            return Get(imageId, image => image.Frame.ToBitmap());
         }
 
         public GdPictureStatus ReleaseGdPictureImage(int imageId)
@@ -279,6 +273,15 @@ namespace GdPicture14
                 if (data == null || data.Length < rowBytes * height)
                 {
                     throw new ArgumentException("Too few pixel bytes.");
+                }
+
+                if (frame.BitDepth >= 8)
+                {
+                    for (int y = 0; y < height; y++)
+                    {
+                        System.Runtime.InteropServices.Marshal.Copy(data, y * rowBytes, (IntPtr)(frame.Row(top + y) + left * frame.BitDepth / 8), rowBytes);
+                    }
+                    return;
                 }
 
                 using (var area = frame.Like(width, height, frame.Format))

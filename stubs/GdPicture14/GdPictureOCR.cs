@@ -115,7 +115,8 @@ namespace GdPicture14
             var settings = new Dictionary<string, string>(variables);
             if (!string.IsNullOrEmpty(CharacterSet))
             {
-                settings["tessedit_char_whitelist"] = CharacterSet;
+                // The space keeps tesseract separating words.
+                settings["tessedit_char_whitelist"] = CharacterSet + " ";
             }
             if (!string.IsNullOrEmpty(CharacterBlackList))
             {

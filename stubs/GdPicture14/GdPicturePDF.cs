@@ -93,9 +93,21 @@ namespace GdPicture14
             }
         }
 
+        /// <summary>Writes the PDF at the stream's position; the document stays open for further work.</summary>
         public GdPictureStatus SaveToStream(Stream stream)
         {
-            return Run(() => document.Save(stream, false));
+            return Run(() => SaveAndReopen(stream));
+        }
+
+        /// <summary>PDFsharp writes a document only once, so it is read back from what was written.</summary>
+        private void SaveAndReopen(Stream stream)
+        {
+            var written = new MemoryStream();
+            document.Save(written, false);
+            byte[] bytes = written.ToArray();
+            stream.Write(bytes, 0, bytes.Length);
+            document.Dispose();
+            document = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Modify);
         }
 
         public GdPictureStatus CloseDocument()
@@ -206,7 +218,7 @@ namespace GdPicture14
                 var variables = new Dictionary<string, string>();
                 if (!string.IsNullOrEmpty(charWhiteList))
                 {
-                    variables["tessedit_char_whitelist"] = charWhiteList;
+                    variables["tessedit_char_whitelist"] = charWhiteList + " ";
                 }
 
                 foreach (int pageNo in Pages(pageRange))
@@ -299,7 +311,7 @@ namespace GdPicture14
                     PageIndex = 0,
                 };
                 DigitalSignatureHandler.ForDocument(document, new PdfSharpDefaultSigner(certificate, digest, null), options);
-                document.Save(signedStream, false);
+                SaveAndReopen(signedStream);
             });
         }
 
@@ -533,15 +545,16 @@ namespace GdPicture14
 
             foreach (IGrouping<int, OcrWord> line in words.GroupBy(w => w.Line))
             {
+                double size = Math.Max(1, line.Max(w => w.Box.Height) * scaleY);
+                double baseline = pageHeight - line.Max(w => w.Box.Bottom) * scaleY + 0.2 * size;
                 Write("BT 3 Tr\n");
                 foreach (OcrWord word in line)
                 {
-                    double size = Math.Max(1, word.Box.Height * scaleY);
-                    string text = word.Text;
-                    double natural = 0.5 * size * text.Length;
+                    byte[] text = latin1.GetBytes(word.Text);
+                    double natural = text.Sum(b => b >= 32 && b < 127 ? HelveticaWidths[b - 32] : 556) * size / 1000;
                     double stretch = natural > 0 ? 100 * word.Box.Width * scaleX / natural : 100;
-                    Write(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.##} Tf {2:0.##} Tz 1 0 0 1 {3:0.##} {4:0.##} Tm (", TextFont, size, stretch, word.Box.Left * scaleX, pageHeight - word.Box.Bottom * scaleY));
-                    foreach (byte b in latin1.GetBytes(text))
+                    Write(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.##} Tf {2:0.##} Tz 1 0 0 1 {3:0.##} {4:0.##} Tm (", TextFont, size, stretch, word.Box.Left * scaleX, baseline));
+                    foreach (byte b in text)
                     {
                         if (b == '(' || b == ')' || b == '\\')
                         {
@@ -555,6 +568,17 @@ namespace GdPicture14
             }
             AppendContent(pdfPage, content.ToArray());
         }
+
+        /// <summary>Advance widths (1/1000 em) of the standard Helvetica font for the characters 32 to 126, so each word can be stretched over its box.</summary>
+        private static readonly int[] HelveticaWidths =
+        {
+            278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278,
+            556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556,
+            1015, 667, 667, 722, 722, 667, 611, 778, 722, 278, 500, 667, 556, 833, 722, 778,
+            667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 278, 278, 278, 469, 556,
+            333, 556, 556, 500, 556, 556, 278, 556, 556, 222, 222, 500, 222, 833, 556, 556,
+            556, 556, 333, 500, 278, 556, 500, 722, 500, 500, 500, 334, 260, 334, 584,
+        };
 
         private static string PageText(PdfPage pdfPage)
         {
