@@ -1,19 +1,10 @@
-// Stand-in for the licence client library's author encryption key: it only keeps the key texts.
+// Stand-in for the licence client library's author encryption key; the stand-in decrypts nothing.
 namespace com.softwarekey.Client.Licensing
 {
     public class AuthorEncryptionKey
     {
         public AuthorEncryptionKey(string envelope, string signature, bool option)
         {
-            Envelope = envelope;
-            Signature = signature;
-            Option = option;
         }
-
-        public string Envelope { get; }
-
-        public string Signature { get; }
-
-        public bool Option { get; }
     }
 }

@@ -1,8 +1,8 @@
+// Stand-in for the licence client library's validations. Each one refuses: Validate() returns false
+// and LastError says the stand-in refuses. Properties keep what is set.
 using System;
 using System.Collections.Generic;
 
-// Stand-in for the licence client library's validations. Each one refuses: Validate() returns false
-// and LastError says the stand-in refuses. Properties keep what is set.
 namespace com.softwarekey.Client.Licensing
 {
     public abstract class SystemValidation
@@ -24,49 +24,28 @@ namespace com.softwarekey.Client.Licensing
     {
         public LicenseFileSystemDateTimeValidation(WritableLicense license)
         {
-            License = license;
         }
-
-        public WritableLicense License { get; }
     }
 
     public class LicenseConditionsValidation : SystemValidation
     {
         public LicenseConditionsValidation(WritableLicense license, Guid productId)
         {
-            License = license;
-            ProductID = productId;
         }
-
-        public WritableLicense License { get; }
-
-        public Guid ProductID { get; }
     }
 
     public class LicenseExpirationValidation : SystemValidation
     {
         public LicenseExpirationValidation(WritableLicense license)
         {
-            License = license;
         }
-
-        public WritableLicense License { get; }
     }
 
     public class SystemIdentifierValidation : SystemValidation
     {
         public SystemIdentifierValidation(IEnumerable<SystemIdentifier> authorized, IEnumerable<SystemIdentifier> current, StringComparison comparison)
         {
-            Authorized = authorized;
-            Current = current;
-            Comparison = comparison;
         }
-
-        public IEnumerable<SystemIdentifier> Authorized { get; }
-
-        public IEnumerable<SystemIdentifier> Current { get; }
-
-        public StringComparison Comparison { get; }
 
         public int MinimumMatches { get; set; }
 

@@ -1,12 +1,12 @@
+// Stand-in for the licence client library's writable licence (the licence file, its aliases and
+// the activation, refresh and deactivation calls to the licence server). It always refuses: every
+// load, save, alias write, activation, refresh, deactivation, request and response fails and sets
+// LastError; properties keep what is set in memory. No file, setting or date makes it pass.
 using System;
 using System.Collections.Generic;
 using com.softwarekey.Client.WebService.XmlActivationService;
 using com.softwarekey.Client.WebService.XmlLicenseFileService;
 
-// Stand-in for the licence client library's writable licence (the licence file, its aliases and
-// the activation, refresh and deactivation calls to the licence server). It always refuses: every
-// load, save, alias write, activation, refresh, deactivation, request and response fails and sets
-// LastError; properties keep what is set in memory. No file, setting or date makes it pass.
 namespace com.softwarekey.Client.Licensing
 {
     public abstract class WritableLicense
@@ -17,7 +17,7 @@ namespace com.softwarekey.Client.Licensing
         {
             ThisProductID = productId;
             Product = new LicenseProduct { ID = productId };
-            ProductOption = new LicenseProductOption { ID = productOptionId };
+            ProductOption = new LicenseProductOption();
             LastError = new LicenseError(0);
         }
 
@@ -136,8 +136,6 @@ namespace com.softwarekey.Client.Licensing
 
     public class LicenseProductOption
     {
-        public Guid ID { get; set; }
-
         public string Name { get; set; } = string.Empty;
     }
 }

@@ -1,8 +1,8 @@
+// Stand-in for the licence server's activation web service proxy. The licence calls that use it
+// (WritableLicense.DeactivateInstallation) refuse, so it never sends a request.
 using System.Web.Services;
 using System.Web.Services.Protocols;
 
-// Stand-in for the licence server's activation web service proxy. The licence calls that use it
-// (WritableLicense.DeactivateInstallation) refuse, so it never sends a request.
 namespace com.softwarekey.Client.WebService.XmlActivationService
 {
     [WebServiceBinding(Name = "XmlActivationServiceSoap")]
