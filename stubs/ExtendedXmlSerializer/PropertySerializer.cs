@@ -1,8 +1,8 @@
 // Stand-in for ExtendedXmlSerializer's serializer (the package is not served by the registry):
 // writes an object's public readable properties as XML elements, recursively. Simple values are
-// text, byte arrays Base64, collections one element per item; each object element names its
-// runtime type. With references enabled, an object met again is written as a reference to the id
-// of its first element; without, a cycle is an error.
+// text, byte arrays Base64, collections one element per item, null properties left out; each
+// object element names its runtime type. With references enabled, an object met again is written
+// as a reference to the id of its first element; without, a cycle is an error.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Xml;
 
 namespace ExtendedXmlSerializer
@@ -26,7 +27,7 @@ namespace ExtendedXmlSerializer
 
         public string Serialize(XmlWriterSettings settings, object instance)
         {
-            var text = new StringWriter(CultureInfo.InvariantCulture);
+            var text = new Utf8StringWriter();
             using (XmlWriter writer = XmlWriter.Create(text, settings))
             {
                 var ids = new Dictionary<object, int>(ReferenceComparer.Instance);
@@ -103,7 +104,11 @@ namespace ExtendedXmlSerializer
                 {
                     foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.GetGetMethod() != null))
                     {
-                        Write(writer, property.Name, property.GetValue(value), ids, path);
+                        object propertyValue = property.GetValue(value);
+                        if (propertyValue != null)
+                        {
+                            Write(writer, property.Name, propertyValue, ids, path);
+                        }
                     }
                 }
                 path.Remove(value);
@@ -133,6 +138,17 @@ namespace ExtendedXmlSerializer
             string name = type.IsArray ? "ArrayOf" + Name(type.GetElementType()) : type.Name;
             int tick = name.IndexOf('`');
             return XmlConvert.EncodeLocalName(tick >= 0 ? name.Substring(0, tick) : name);
+        }
+
+        /// <summary>The text is saved as UTF-8, so the declaration says so.</summary>
+        private sealed class Utf8StringWriter : StringWriter
+        {
+            public Utf8StringWriter()
+                : base(CultureInfo.InvariantCulture)
+            {
+            }
+
+            public override Encoding Encoding => Encoding.UTF8;
         }
 
         private sealed class ReferenceComparer : IEqualityComparer<object>
