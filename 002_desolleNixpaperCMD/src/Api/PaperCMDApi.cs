@@ -189,7 +189,7 @@ namespace de.solleNix.paperCMD.Api
         {
             var asyncOptions = new ExecutionDataflowBlockOptions() { MaxDegreeOfParallelism = maxDegreeOfParallelism, MaxMessagesPerTask = 1 };
 
-            this.fileLoaderBlock = new TransformBlock<string, Bitmap>(fileName => (Bitmap)Image.FromFile(fileName), asyncOptions);
+            this.fileLoaderBlock = new TransformBlock<string, Bitmap>(fileName => (Bitmap)System.Drawing.Image.FromFile(fileName), asyncOptions);
 
             this.imageLoaderBlock = new TransformBlock<Bitmap, int>(image => this.processor.Add(image), asyncOptions);
 
@@ -587,10 +587,10 @@ namespace de.solleNix.paperCMD.Api
 
             //All settings in mm here, so no cms
             var paperCMDSetting = new PaperCMDSetting(colorDefinitions,
-                this.processor.GetWidthInches(imageId) * 25.4f, this.paperCMDSetting.DetectionMinLength,
+                (float)(this.processor.GetWidthInches(imageId) * 25.4f), this.paperCMDSetting.DetectionMinLength,
                 this.paperCMDSetting.DetectionMaxThickness * 5, this.paperCMDSetting.DetectionMinThickness / 2.0f, 
                 this.paperCMDSetting.DetectionAspectRatio / 2.0f, false, this.paperCMDSetting.WriteLog,
-                this.paperCMDSetting.DetectionMinFillRatio - 0.15f);
+                this.paperCMDSetting.DetectionMinFillRatio - 0.15f) { MarkerConfig = config };
 
             var paperCommand = new PaperCOMMAND(this.processor, imageId, paperCMDSetting, this.separationTemplateSetting.PermittedBorder);
             var result = new PageResult();
