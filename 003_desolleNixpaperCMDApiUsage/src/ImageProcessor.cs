@@ -159,7 +159,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus CropBottom(int imageId, int lines)
         {
-            return this.processor.CropBottom(imageId, lines);
+            return ToPictureStatus(this.processor.CropBottom(imageId, lines));
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus CropLeft(int imageId, int lines)
         {
-            return this.processor.CropLeft(imageId, lines);
+            return ToPictureStatus(this.processor.CropLeft(imageId, lines));
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus CropRight(int imageId, int lines)
         {
-            return this.processor.CropRight(imageId, lines);
+            return ToPictureStatus(this.processor.CropRight(imageId, lines));
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus CropTop(int imageId, int lines)
         {
-            return this.processor.CropTop(imageId, lines);
+            return ToPictureStatus(this.processor.CropTop(imageId, lines));
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus ReleaseImage(int imageId)
         {
-            return this.processor.ReleaseGdPictureImage(imageId);
+            return ToPictureStatus(this.processor.ReleaseGdPictureImage(imageId));
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus RotateAngleBackColor(int imageId, float angle, Color backColor)
         {
-            return this.processor.RotateAngleBackColor(imageId, angle, backColor);
+            return ToPictureStatus(this.processor.RotateAngleBackColor(imageId, angle, backColor));
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the new image.</returns>
         public PictureStatus DrawPictureImage(int sourceImageId, int destinationImageId, int destinationLeft, int destinationTop, int destinationWidth, int destinationHeight, System.Drawing.Drawing2D.InterpolationMode interpolationMode)
         {
-            return this.processor.DrawGdPictureImage(sourceImageId, destinationImageId, destinationLeft, destinationTop, destinationWidth, destinationHeight, interpolationMode);
+            return ToPictureStatus(this.processor.DrawGdPictureImage(sourceImageId, destinationImageId, destinationLeft, destinationTop, destinationWidth, destinationHeight, interpolationMode));
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus DrawLine(int imageId, int sourceLeft, int sourceTop, int destinationLeft, int destinationTop, int penWidth, Color penColor, bool antiAlias)
         {
-            return this.processor.DrawLine(imageId, sourceLeft, sourceTop, destinationLeft, destinationTop, penWidth, penColor, antiAlias);
+            return ToPictureStatus(this.processor.DrawLine(imageId, sourceLeft, sourceTop, destinationLeft, destinationTop, penWidth, penColor, antiAlias));
         }
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus PixelSetColor(int imageId, int destinationLeft, int destinationTop, Color pixelColor)
         {
-            return this.processor.PixelSetColor(imageId, destinationLeft, destinationTop, pixelColor);
+            return ToPictureStatus(this.processor.PixelSetColor(imageId, destinationLeft, destinationTop, pixelColor));
         }
 
         /// <summary>
@@ -352,17 +352,17 @@ namespace de.solleNix.paperCMD.Api.Usage
         public PictureStatus SaveAsTIFF(int ImageID, string Filename)
         {
             // Always saved with CCITT4 compression, which needs a 1 bpp image.
-            return processor.SaveAsTIFF(ImageID, Filename, TiffCompression.TiffCompressionCCITT4);
+            return ToPictureStatus(processor.SaveAsTIFF(ImageID, Filename, TiffCompression.TiffCompressionCCITT4));
         }
 
         public PictureStatus GetPixelArrayByte(int ImageID, ref byte[] Data, int SrcLeft, int SrcTop, int Width, int Height)
         {
-            return processor.GetPixelArrayByte(ImageID, ref Data, SrcLeft, SrcTop, Width, Height);
+            return ToPictureStatus(processor.GetPixelArrayByte(ImageID, ref Data, SrcLeft, SrcTop, Width, Height));
         }
 
         public PictureStatus SetPixelArrayByte(int ImageID, byte[] Data, int DstLeft, int DstTop, int Width, int Height)
         {
-            return processor.SetPixelArrayByte(ImageID, Data, DstLeft, DstTop, Width, Height);
+            return ToPictureStatus(processor.SetPixelArrayByte(ImageID, Data, DstLeft, DstTop, Width, Height));
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// <returns>The status of the image.</returns>
         public PictureStatus ConvertTo1Bpp(int ImageID, byte threshold)
         {
-            return processor.ConvertTo1Bpp(ImageID, threshold);
+            return ToPictureStatus(processor.ConvertTo1Bpp(ImageID, threshold));
         }
 
         /// <summary>
@@ -494,6 +494,14 @@ namespace de.solleNix.paperCMD.Api.Usage
         private int CalculateBarcodeWidth(int barcodeNumber, float dotsPerMillimeter, GdPictureImaging gdp)
         {
             return (int)((gdp.Barcode1DReaderGetBarcodeX2(barcodeNumber) - gdp.Barcode1DReaderGetBarcodeX1(barcodeNumber)) / dotsPerMillimeter);
+        }
+
+        /// <summary>
+        /// The imaging status under the API's name; a status the API doesn't name is a GenericError.
+        /// </summary>
+        private static PictureStatus ToPictureStatus(GdPictureStatus status)
+        {
+            return Enum.TryParse(status.ToString(), out PictureStatus pictureStatus) ? pictureStatus : PictureStatus.GenericError;
         }
 
         public int GetStride(int imageId)
