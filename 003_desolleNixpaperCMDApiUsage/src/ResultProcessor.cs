@@ -202,6 +202,8 @@ namespace de.solleNix.paperCMD.Api.Usage
             if (currentDocument != null)
             {
                 ProcessDocument(currentDocument);
+                // The next batch's first page must not queue it a second time.
+                currentDocument = null;
             }
         }
 

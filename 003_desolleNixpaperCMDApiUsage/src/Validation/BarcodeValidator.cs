@@ -71,8 +71,9 @@ namespace de.solleNix.paperCMD.Api.Usage.Validation
                 return false;
             }
 
-            // Child validators may filter BarcodeRectangles in place, so the second validator only
-            // sees what the first one kept.
+            // Child validators may filter BarcodeRectangles in place, so with AND the second
+            // validator only sees what the first one kept; with OR it sees them all.
+            var barcodeRectangles = recognitionResult.BarcodeRectangles;
             var lastResult = Validators[0].Validate(recognitionResult, validationResult);
             switch (ValidationLinkType)
             {
@@ -87,6 +88,7 @@ namespace de.solleNix.paperCMD.Api.Usage.Validation
                     {
                         return lastResult;
                     }
+                    recognitionResult.BarcodeRectangles = barcodeRectangles;
                     return Validators[1].Validate(recognitionResult, validationResult);
 
                 // The second validator runs only when the first passes, and it also needs at least

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using de.solleNix.paperCMD.Api;
+using de.solleNix.paperCMD.Api.Setting;
+using de.solleNix.paperCMD.Api.Usage;
+using de.solleNix.paperCMD.Api.Usage.Setting;
+using de.solleNix.paperCMD.Api.Usage.Validation;
+using de.solleNix.paperCMD.Common;
+using de.solleNix.paperCMD.Core;
+using de.solleNix.paperCMD.IO;
+using GdPicture14;
+using Xunit;
+
+namespace paperCMD.Tests.Usage
+{
+    /// <summary>
+    /// Behind the licence check: pages made here are analysed as PaperCMDApi does after the check,
+    /// with 003's ImageProcessor over GdPicture imaging, and posted to a ResultProcessor.
+    /// </summary>
+    public class ResultProcessorTests
+    {
+        // Left border, top third at 96 dpi: the template's area 9.
+        const int MarkerArea = 9;
+        static readonly Rectangle Marker = new Rectangle(5, 200, 76, 20);
+
+        readonly GdPictureImaging gdp = new GdPictureImaging();
+        readonly ImageProcessor processor;
+        readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        public ResultProcessorTests()
+        {
+            processor = new ImageProcessor(gdp, folder);
+        }
+
+        internal class Filing : IFiling, IFilingDestination
+        {
+            public readonly List<FilingItem> Items = new List<FilingItem>();
+            public Filing(string name) { FilingName = name; }
+            public string FilingName { get; }
+            public FilingSetting FilingSetting { get; } = new FilingSetting();
+            public FileHandling FileHandling { get; } = new FileHandling { FileType = FileType.Tiff, FileCompression = FileCompression.TiffLzw };
+            public IFilingDestination Destination => this;
+            public bool Save(IFilingItem item, bool saveFullTextSeparately) { Items.Add((FilingItem)item); return true; }
+        }
+
+        static Bitmap Page(bool marker = false, string barcode = null)
+        {
+            var page = new Bitmap(794, 1123, PixelFormat.Format24bppRgb);
+            page.SetResolution(96, 96);
+            using (var g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                if (marker) g.FillRectangle(Brushes.Red, Marker);
+                if (barcode != null)
+                {
+                    var writer = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80, Margin = 10 } };
+                    g.DrawImage(writer.Write(barcode), 250, 500);
+                }
+            }
+            return page;
+        }
+
+        static AreaToSplitterIndexToFilings AreaFiling(int area, AssignedFor index, Filing filing)
+        {
+            var a = new AreaToSplitterIndexToFilings { Area = area, ColorToFilings = { SplitterIndex = index } };
+            a.ColorToFilings.Filings.Add(filing);
+            return a;
+        }
+
+        static BarcodeValidationSetting Regex(string pattern, params IValidationSetting[] more) => new BarcodeValidationSetting
+        {
+            ValidatorSettings = new[] { (IValidationSetting)new BCRegexValidationSetting { RegexPattern = pattern } }.Concat(more).ToList()
+        };
+
+        /// <summary>What PaperCMDApi.InternalAnalyze builds for a page once the licence is valid.</summary>
+        AnalyzeResult Analyze(Bitmap page)
+        {
+            int id = processor.Add(page);
+            var definition = new ColorDefinition();
+            definition.Accel.GenerateRainbow(12);
+            var setting = new PaperCMDSetting(new List<ColorDefinition> { definition }, 30, 3, 11, 3, 1.5f, false, false, 0.7f);
+            var template = new SeparationTemplateSetting();
+            var tagReader = new PaperCOMMAND(processor, id, setting, template.PermittedBorder);
+            var markers = tagReader.SearchForVerticalMarkers().Union(tagReader.SearchForHorizontalMarkers()).ToList();
+            new Imaging(setting).MakeOcrAble(id, markers, processor);
+            return new AnalyzeResult(new InterimResult(id, markers), processor,
+                new SeparationTemplate(template, page.Width, page.Height, page.HorizontalResolution));
+        }
+
+        ProcessingSetting Settings(Filing rest, bool eachPage, ResultValidationSetting validation, params AreaToSplitterIndexToFilings[] areaFilings)
+        {
+            var naming = new BaseNamingSetting
+            {
+                Area = MarkerArea,
+                BaseNamingParts = new List<IBaseNamingPart> { new BaseNamingPart(TextReplacements.Barcode, "BC"), new BaseNamingPart(TextReplacements.DocumentReference, "REF") }
+            };
+            var unrecognized = new BaseNamingSetting { Area = -1, BaseNamingParts = new List<IBaseNamingPart> { new BaseNamingPart(TextReplacements.None, "scan") } };
+            return new ProcessingSetting(new List<ResultValidationSetting> { validation }, new List<IDocumentReferenceAreaOCRSetting>(), rest, rest, areaFilings,
+                new[] { naming, unrecognized }, new[] { new BCRSetting { Area = MarkerArea, BarcodeType = BarcodeReaderType.Code128, SearchArea = new RectangleF(0, 0.3f, 1, 0.4f) } },
+                validation.Settings, new SeparationTemplateSetting(), eachPage);
+        }
+
+        /// <summary>The documents, each with its pages, as the processor's events give them.</summary>
+        static List<List<MyPageResult>> Documents(ResultProcessor resultProcessor, Action<NewDocumentEventArgs> onNewDocument = null)
+        {
+            var documents = new List<List<MyPageResult>>();
+            resultProcessor.NewDocument += (s, e) => { documents.Add(new List<MyPageResult> { e.PageResult }); onNewDocument?.Invoke(e); };
+            resultProcessor.NewPage += (s, e) => documents.Last().Add(e.PageResult);
+            return documents;
+        }
+
+        static string[] Pages(List<List<MyPageResult>> documents) => documents.Select(d => string.Join(" ", d.Select(p => p.PageNumber))).ToArray();
+
+        static string[] Filings(List<List<MyPageResult>> documents) => documents.Select(d => d[0].AssignedSplitterIndexToFilings.Filings.Single().FilingName).ToArray();
+
+        [Fact]
+        public void SplitsFivePagesIntoDocumentsByColourAndBarcode()
+        {
+            Filing marked = new Filing("marked"), coded = new Filing("coded"), failed = new Filing("failed"), rest = new Filing("rest");
+            var validation = new ResultValidationSetting(MarkerArea) { Settings = { Regex(@"^DOC-\d+$") }, FailureFiling = failed };
+            var resultProcessor = new ResultProcessor(Settings(rest, false, validation, AreaFiling(MarkerArea, AssignedFor.NewDocument, marked), AreaFiling(MarkerArea, AssignedFor.BarcodeType, coded)),
+                new Setting { EraseMarker = true }, gdp, processor, Path.Combine(folder, "retry"), Path.Combine(folder, "local"), "test");
+            bool erased = false;
+            var documents = Documents(resultProcessor, e =>
+            {
+                using (var image = gdp.GetBitmapFromGdPictureImage(e.PageResult.AnalyzeResult.ImageId))
+                    erased |= e.PageResult.PageNumber == 1 && e.PageResult.IsSplittedByColor && image.GetPixel(Marker.X + 38, Marker.Y + 10).G > 200;
+            });
+
+            // Two batches: the second begins with an unmarked page, which starts a document too.
+            foreach (var page in new[] { Page(marker: true, barcode: "DOC-1"), Page(), Page(marker: true) })
+                Assert.True(resultProcessor.Post(Analyze(page)));
+            resultProcessor.CompleteSplittingDataFlow();
+            foreach (var page in new[] { Page(), Page(barcode: "DOC-4711") })
+                Assert.True(resultProcessor.Post(Analyze(page)));
+            resultProcessor.Complete();
+
+            // Colour wins over the barcode on page 1; page 3 fails its area's barcode rule.
+            Assert.Equal(new[] { "1 2", "3", "1", "2" }, Pages(documents));
+            Assert.Equal(new[] { "marked", "failed", "rest", "coded" }, Filings(documents));
+            Assert.True(erased);
+            Assert.False(documents[0][0].IsSplittedByBarcode);
+            Assert.True(documents[3][0].IsSplittedByBarcode);
+            Assert.Equal("DOC-1", documents[0][0].ValidationResult.BarcodeValue);
+            Assert.False(documents[1][0].ValidationResult.IsBarcodeValid);
+            Assert.Equal("DOC-4711", documents[3][0].BarcodeResult.ValidBarcodeRectanglesInArea(MarkerArea).Single().Value);
+
+            // Each document reaches its filing once, with its pages, named from the barcode.
+            Assert.Equal(new[] { 2 }, marked.Items.Select(i => i.PageCount));
+            Assert.Equal(new[] { 1 }, failed.Items.Select(i => i.PageCount));
+            Assert.Equal(new[] { 1 }, rest.Items.Select(i => i.PageCount));
+            Assert.Equal(new[] { "DOC-4711" }, coded.Items.Select(i => i.BaseName));
+        }
+
+        [Fact]
+        public void SplitsEachPageWhereNoBarcodeSplitsIt()
+        {
+            Filing coded = new Filing("coded"), each = new Filing("each"), rest = new Filing("rest");
+            var resultProcessor = new ResultProcessor(Settings(rest, true, new ResultValidationSetting(MarkerArea), AreaFiling(MarkerArea, AssignedFor.BarcodeType, coded), AreaFiling(MarkerArea, AssignedFor.EachPage, each)),
+                new Setting(), gdp, processor, folder, folder, "test");
+            var documents = Documents(resultProcessor);
+            foreach (var page in new[] { Page(barcode: "DOC-1"), Page(), Page(marker: true) })
+                Assert.True(resultProcessor.Post(Analyze(page)));
+            resultProcessor.Complete();
+
+            Assert.Equal(new[] { "1", "2", "3" }, Pages(documents));
+            Assert.Equal(new[] { "coded", "each", "each" }, Filings(documents));
+            Assert.Equal(3, coded.Items.Count + each.Items.Count);
+        }
+
+        [Fact]
+        public void ReadsBarcodesPerAreaAndKeepsThoseTheAreaAccepts()
+        {
+            int id = processor.Add(Page(barcode: "DOC-42"));
+            var top = new BCRSetting { Area = 0, BarcodeType = BarcodeReaderType.Code128, SearchArea = new RectangleF(0, 0, 1, 0.3f) };
+            var middle = new BCRSetting { Area = 1, BarcodeType = BarcodeReaderType.Code128, SearchArea = new RectangleF(0, 0.3f, 1, 0.4f) };
+            var strict = new BCRSetting(middle) { Area = 2 };
+
+            var found = processor.Read(id, new List<BCRSetting> { top, middle, strict }).ToList();
+            Assert.Equal(new[] { 1, 2 }, found.Select(b => b.Area));
+            Assert.All(found, b => Assert.Equal("DOC-42", b.Value));
+
+            var result = new BarcodeResult(found, new Dictionary<int, IValidator> { { 2, new BarcodeValidator(Regex("^X")) } }, new List<BCRSetting> { top, middle, strict });
+            Assert.True(result.IsValidBarcodeInArea(1));
+            Assert.False(result.IsValidBarcodeInArea(2));
+            Assert.Equal(2, result.MaxArea);
+            Assert.True(result.IsValid);
+        }
+
+        static RecognitionResult Barcodes(params string[] values) => new RecognitionResult
+        {
+            BarcodeRectangles = values.Select(v => new BarcodeRectangle(v, 0, new Rectangle(0, 0, 40, 10))).ToList()
+        };
+
+        [Fact]
+        public void BarcodeRulesLinkByAndOrAndKeepTheirLimits()
+        {
+            var geometry = new BCGeometryValidationSetting { RecognitionValidator = RecognitionValidatorType.Geometry, Width = 43, WidthTolerance = 3, Height = 10, HeightTolerance = 0 };
+            var and = Regex("^A", geometry);
+            and.ValidationLinkType = ValidationLinkType.AND;
+            var or = Regex("^A", new BCRegexValidationSetting { RegexPattern = "^B" });
+            or.ValidationLinkType = ValidationLinkType.OR;
+
+            var result = new ValidationResult();
+            Assert.True(new BarcodeValidator(and).Validate(Barcodes("B1", "A1"), result));
+            Assert.Equal("A1", result.BarcodeValue);
+            geometry.WidthTolerance = 2;
+            Assert.False(new BarcodeValidator(and).Validate(Barcodes("A1"), new ValidationResult()));
+            Assert.True(new BarcodeValidator(or).Validate(Barcodes("B2"), new ValidationResult()));
+            Assert.False(new BarcodeValidator(or).Validate(Barcodes("C3"), new ValidationResult()));
+            Assert.False(new BarcodeValidator(Regex(".")).Validate(Barcodes(), new ValidationResult()));
+        }
+
+        [Fact]
+        public void ResultValidationLinksItsRulesAndBindsStoredSettings()
+        {
+            var failure = new Filing("failure");
+            var barcode = Regex("^A");
+            var reference = new DRValidationSetting { ValidatorSettings = { new DRRegexValidationSetting { RecognitionValidator = RecognitionValidatorType.RegularExpression, RegexPattern = @"^\d+$" } } };
+            var stored = new ResultValidationSetting(3) { SettingIdentifiers = { barcode.Identifier, reference.Identifier }, LinkTypes = { ValidationLinkType.OR }, ValidationFailureFilingName = "failure" };
+            var processingSetting = new ProcessingSetting(new List<ResultValidationSetting> { stored }, new List<IDocumentReferenceAreaOCRSetting>(),
+                failure, failure, new AreaToSplitterIndexToFilings[0], null, null, new IRecognitionResultValidationSetting[] { barcode, reference }, null, false)
+            { NotRecognizedFilingName = "failure", LocalCacheFilingName = "failure" };
+            processingSetting.ApplyFilings(new List<IFiling> { failure });
+
+            var or = new RecognitionResultValidator(stored, null);
+            Assert.Same(failure, or.FailureFiling);
+            var ocr = new List<OCRResult> { new OCRResult(null, "4711") };
+            Assert.True(or.Validate(new RecognitionResult { BarcodeRectangles = Barcodes("B").BarcodeRectangles, OCRResults = ocr }, new ValidationResult()));
+            stored.LinkTypes[0] = ValidationLinkType.AND;
+            Assert.False(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("B").BarcodeRectangles, OCRResults = ocr }, new ValidationResult()));
+            Assert.True(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("A").BarcodeRectangles, OCRResults = ocr }, new ValidationResult()));
+        }
+    }
+}
