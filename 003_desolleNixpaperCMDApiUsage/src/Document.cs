@@ -312,6 +312,7 @@ namespace de.solleNix.paperCMD.Api.Usage
 
                 foreach (IFiling f in this.AssignedSplitterIndexToFilings.Filings.Where(f => f.FilingSetting.NeedsOcr).Distinct(this.ocrComparer))
                 {
+                    readableStream.Position = 0;
                     currentOcredPdf.LoadFromStream(readableStream, false);
                     currentOcredPdf.EnableCompression(true);
                     currentOcredPdf.SetCompressionForColorImage(f.FileHandling.FileCompression.ToPdfCompression());

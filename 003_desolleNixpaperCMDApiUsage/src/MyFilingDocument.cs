@@ -183,7 +183,7 @@ namespace de.solleNix.paperCMD.Api.Usage
 
         /// <summary>
         /// Builds a multipage TIFF in documentStream from the ids in order. Needs at least one id,
-        /// or imageIds[0] throws. Each added page is released right after it is appended.
+        /// or imageIds[0] throws. The pages stay, as other filings of the document use them too.
         /// </summary>
         private GdPictureStatus ProcessTiff(List<int> imageIds)
         {
@@ -202,11 +202,9 @@ namespace de.solleNix.paperCMD.Api.Usage
             for (int i = 1; i < imageIds.Count; i++)
             {
                 gdp.TiffAddToMultiPageFile(multiPageId, imageIds[i]);
-                gdp.ReleaseGdPictureImage(imageIds[i]);
             }
 
             gdp.TiffCloseMultiPageFile(multiPageId);
-            gdp.ReleaseGdPictureImage(imageIds[0]);
             return gdp.ReleaseGdPictureImage(multiPageId);
         }
 

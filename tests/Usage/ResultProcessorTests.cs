@@ -14,6 +14,7 @@ using de.solleNix.paperCMD.Core;
 using de.solleNix.paperCMD.IO;
 using GdPicture14;
 using Xunit;
+using static paperCMD.Tests.Usage.UsagePages;
 
 namespace paperCMD.Tests.Usage
 {
@@ -23,9 +24,6 @@ namespace paperCMD.Tests.Usage
     /// </summary>
     public class ResultProcessorTests
     {
-        // Left border, top third at 96 dpi: the template's area 9.
-        const int MarkerArea = 9;
-        static readonly Rectangle Marker = new Rectangle(5, 200, 76, 20);
 
         readonly GdPictureImaging gdp = new GdPictureImaging();
         readonly ImageProcessor processor;
@@ -34,34 +32,6 @@ namespace paperCMD.Tests.Usage
         public ResultProcessorTests()
         {
             processor = new ImageProcessor(gdp, folder);
-        }
-
-        internal class Filing : IFiling, IFilingDestination
-        {
-            public readonly List<FilingItem> Items = new List<FilingItem>();
-            public Filing(string name) { FilingName = name; }
-            public string FilingName { get; }
-            public FilingSetting FilingSetting { get; } = new FilingSetting();
-            public FileHandling FileHandling { get; } = new FileHandling { FileType = FileType.Tiff, FileCompression = FileCompression.TiffLzw };
-            public IFilingDestination Destination => this;
-            public bool Save(IFilingItem item, bool saveFullTextSeparately) { Items.Add((FilingItem)item); return true; }
-        }
-
-        static Bitmap Page(bool marker = false, string barcode = null)
-        {
-            var page = new Bitmap(794, 1123, PixelFormat.Format24bppRgb);
-            page.SetResolution(96, 96);
-            using (var g = Graphics.FromImage(page))
-            {
-                g.Clear(Color.White);
-                if (marker) g.FillRectangle(Brushes.Red, Marker);
-                if (barcode != null)
-                {
-                    var writer = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80, Margin = 10 } };
-                    g.DrawImage(writer.Write(barcode), 250, 500);
-                }
-            }
-            return page;
         }
 
         static AreaToSplitterIndexToFilings AreaFiling(int area, AssignedFor index, Filing filing)
@@ -75,21 +45,6 @@ namespace paperCMD.Tests.Usage
         {
             ValidatorSettings = new[] { (IValidationSetting)new BCRegexValidationSetting { RegexPattern = pattern } }.Concat(more).ToList()
         };
-
-        /// <summary>What PaperCMDApi.InternalAnalyze builds for a page once the licence is valid.</summary>
-        AnalyzeResult Analyze(Bitmap page)
-        {
-            int id = processor.Add(page);
-            var definition = new ColorDefinition();
-            definition.Accel.GenerateRainbow(12);
-            var setting = new PaperCMDSetting(new List<ColorDefinition> { definition }, 30, 3, 11, 3, 1.5f, false, false, 0.7f);
-            var template = new SeparationTemplateSetting();
-            var tagReader = new PaperCOMMAND(processor, id, setting, template.PermittedBorder);
-            var markers = tagReader.SearchForVerticalMarkers().Union(tagReader.SearchForHorizontalMarkers()).ToList();
-            new Imaging(setting).MakeOcrAble(id, markers, processor);
-            return new AnalyzeResult(new InterimResult(id, markers), processor,
-                new SeparationTemplate(template, page.Width, page.Height, page.HorizontalResolution));
-        }
 
         ProcessingSetting Settings(Filing rest, bool eachPage, ResultValidationSetting validation, params AreaToSplitterIndexToFilings[] areaFilings)
         {
@@ -133,10 +88,10 @@ namespace paperCMD.Tests.Usage
 
             // Two batches: the second begins with an unmarked page, which starts a document too.
             foreach (var page in new[] { Page(marker: true, barcode: "DOC-1"), Page(), Page(marker: true) })
-                Assert.True(resultProcessor.Post(Analyze(page)));
+                Assert.True(resultProcessor.Post(Analyze(processor, page)));
             resultProcessor.CompleteSplittingDataFlow();
             foreach (var page in new[] { Page(), Page(barcode: "DOC-4711") })
-                Assert.True(resultProcessor.Post(Analyze(page)));
+                Assert.True(resultProcessor.Post(Analyze(processor, page)));
             resultProcessor.Complete();
 
             // Colour wins over the barcode on page 1; page 3 fails its area's barcode rule.
@@ -164,7 +119,7 @@ namespace paperCMD.Tests.Usage
                 new Setting(), gdp, processor, folder, folder, "test");
             var documents = Documents(resultProcessor);
             foreach (var page in new[] { Page(barcode: "DOC-1"), Page(), Page(marker: true) })
-                Assert.True(resultProcessor.Post(Analyze(page)));
+                Assert.True(resultProcessor.Post(Analyze(processor, page)));
             resultProcessor.Complete();
 
             Assert.Equal(new[] { "1", "2", "3" }, Pages(documents));
