@@ -155,7 +155,7 @@ namespace de.solleNix.paperCMD.Api.Usage
                 var tmpid = gdp.IPTCGetID(ImageID, index);
                 if (tmpid == TagID)
                 {
-                    byte[] value = new byte[gdp.IPTCGetLength(ImageID, count)];
+                    byte[] value = new byte[gdp.IPTCGetLength(ImageID, index)];
                     gdp.IPTCGetValueBytes(ImageID, index, ref value);
                     return value;
                 }

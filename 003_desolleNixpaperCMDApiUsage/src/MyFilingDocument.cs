@@ -312,11 +312,11 @@ namespace de.solleNix.paperCMD.Api.Usage
 
         /// <summary>
         /// Reloads the pdf field from the built document, signs it into a new stream, and replaces
-        /// documentStream with the signed bytes. On PDFCorruptedOrUnsupported the unsigned stream
-        /// is kept.
+        /// documentStream with the signed bytes. If signing fails the unsigned stream is kept.
         /// </summary>
         private GdPictureStatus SignPdf()
         {
+            documentStream.Position = 0;
             GdPictureStatus result = pdf.LoadFromStream(documentStream, false);
             using (var signedOutputStream = new MemoryStream())
             {
@@ -324,7 +324,7 @@ namespace de.solleNix.paperCMD.Api.Usage
                
                 logger.Trace("Signing resulted in: {0}", result);
 
-                if (result == GdPictureStatus.PDFCorruptedOrUnsupported)
+                if (result != GdPictureStatus.OK)
                 {
                     return result;
                 }
@@ -346,6 +346,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         /// </summary>
         private GdPictureStatus SignTiff()
         {
+            documentStream.Position = 0;
             int imageId = gdp.CreateGdPictureImageFromStream(documentStream);
             if (imageId == 0)
             {
@@ -367,6 +368,8 @@ namespace de.solleNix.paperCMD.Api.Usage
                 return gdPictureStatus;
             }
 
+            // The signed image replaces the unsigned one.
+            documentStream.SetLength(0);
             gdPictureStatus = gdp.TiffSaveAsMultiPageFile(imageId, documentStream, Filing.FileHandling.FileCompression.ToTiffCompression());
             if (gdPictureStatus != GdPictureStatus.OK)
             {

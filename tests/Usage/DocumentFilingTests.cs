@@ -4,12 +4,21 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using de.solleNix.paperCMD.Api.Setting;
 using de.solleNix.paperCMD.Api.Usage;
 using de.solleNix.paperCMD.Api.Usage.Setting;
 using de.solleNix.paperCMD.Common;
 using de.solleNix.paperCMD.IO;
 using GdPicture14;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Xunit;
 using static paperCMD.Tests.Usage.UsagePages;
 
@@ -71,6 +80,66 @@ namespace paperCMD.Tests.Usage
             item.Destination = tiff;
             Assert.True(resultProcessor.Retry(item));
             Assert.Equal(tiff.Files[0], tiff.Files[1]);
+        }
+
+        /// <summary>A self-signed certificate with its key, put into the user's personal store.</summary>
+        static X509Certificate2 StoreCertificate()
+        {
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
+            var pair = keys.GenerateKeyPair();
+            var generator = new X509V3CertificateGenerator();
+            generator.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(DateTime.Now.Ticks));
+            generator.SetIssuerDN(new X509Name("CN=paperCMD test"));
+            generator.SetSubjectDN(new X509Name("CN=paperCMD test"));
+            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            generator.SetPublicKey(pair.Public);
+            var certificate = generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", pair.Private));
+            var pkcs12 = new Pkcs12StoreBuilder().Build();
+            pkcs12.SetKeyEntry("key", new AsymmetricKeyEntry(pair.Private), new[] { new X509CertificateEntry(certificate) });
+            var bytes = new MemoryStream();
+            pkcs12.Save(bytes, "pw".ToCharArray(), new SecureRandom());
+            var result = new X509Certificate2(bytes.ToArray(), "pw", X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable);
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(result);
+            store.Close();
+            // Mono's store finds a certificate's key in the key container named by its hash.
+            using (var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(certificate.GetTbsCertificate())).Replace("-", "") }) { PersistKeyInCsp = true })
+                key.ImportParameters(((RSA)result.PrivateKey).ExportParameters(true));
+            return result;
+        }
+
+        [Fact]
+        public void SignsPdfAndTiffWithAStoreCertificate()
+        {
+            var certificate = StoreCertificate();
+            try
+            {
+                var processor = new ImageProcessor(gdp, folder);
+                var signing = new SigningSetting { SignatureCertificateThumbPrint = certificate.Thumbprint };
+                Filing pdf = new Filing("pdf", FileType.Pdf) { FilingSetting = { NeedsSigning = true, SigningSetting = signing } };
+                Filing tiff = new Filing("tiff") { FilingSetting = { NeedsSigning = true, SigningSetting = signing } };
+                var resultProcessor = Processor(processor, pdf, tiff);
+                foreach (var page in new[] { Page(marker: true), Page(text: "Second page") })
+                    Assert.True(resultProcessor.Post(Analyze(processor, page)));
+                resultProcessor.Complete();
+
+                var signedPdf = System.Text.Encoding.ASCII.GetString(pdf.Files.Single());
+                Assert.StartsWith("%PDF", signedPdf);
+                Assert.Contains("/ByteRange", signedPdf);
+                int id = gdp.CreateGdPictureImageFromStream(new MemoryStream(tiff.Files.Single()));
+                Assert.Equal(2, gdp.GetPageCount(id));
+                Assert.Contains(IPTCTags.IPTCTagCaption, Enumerable.Range(1, gdp.IPTCCount(id)).Select(i => gdp.IPTCGetID(id, i)));
+            }
+            finally
+            {
+                var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                store.Open(OpenFlags.ReadWrite);
+                store.Remove(certificate);
+                store.Close();
+            }
         }
     }
 }
