@@ -44,6 +44,21 @@ namespace paperCMD.Tests.Api
         }
 
         [Fact]
+        public void MarkersAreFoundOnAPageSpilledToDisk()
+        {
+            var api = BehindGate.Api(Pages.Setting());
+            int id;
+            // Past the limit the store writes the page to disk; its limits in px rest on its resolution.
+            ImageCache.SetMaxCachedBitmaps(-1);
+            try { id = api.Processor().Add(Pages.Page(500, 700, new Rectangle(200, 0, 19, 76))); }
+            finally { ImageCache.SetMaxCachedBitmaps(int.MaxValue); }
+
+            var found = (IEnumerable<ColoredRectangle>)api.Step("ReadDocumentReferences", id);
+
+            Assert.Equal(new Rectangle(200, 19, 19, 57), Assert.Single(found).FoundRectangle);
+        }
+
+        [Fact]
         public void OnlyStrokesWithinTheSettingsLimitsAreMarkers()
         {
             var api = BehindGate.Api(Pages.Setting());

@@ -81,6 +81,23 @@ namespace paperCMD.Tests.Api
             }
         }
 
+        [Fact]
+        public void TwentyFourBitPagesReadTheSameInCropsAndBitmaps()
+        {
+            using (var processor = new InternalImageProcessor())
+            {
+                // Scans are mostly 24-bit: crops and the page bitmap are made from the held page.
+                var id = processor.Add(Pages.Page(PixelFormat.Format24bppRgb, 100, 80, new Rectangle(10, 20, 30, 5)));
+                var clone = processor.CreateClonedPictureImageArea(id, 5, 15, 40, 15);
+                var bitmap = processor.GetBitmap(id);
+
+                var red = Color.Red.ToArgb();
+                var white = Color.White.ToArgb();
+                Assert.Equal(new[] { white, red, white, red },
+                    new[] { Pages.Pixel(processor, clone, 0, 0), Pages.Pixel(processor, clone, 34, 9), bitmap.GetPixel(50, 50), bitmap.GetPixel(39, 24) }.Select(c => c.ToArgb()));
+            }
+        }
+
         /// <summary>Writes the pages as an uncompressed multi-page RGB TIFF (Mono's GDI+ cannot add frames).</summary>
         internal static string Tiff(string file, params Bitmap[] pages)
         {

@@ -10,9 +10,12 @@ namespace paperCMD.Tests.Api
     internal static class Pages
     {
         // At 96 dpi a millimetre is 3.78 px: the default setting takes markers 3-30 mm long and 3-11 mm thick.
-        internal static Bitmap Page(int width, int height, params Rectangle[] strokes)
+        internal static Bitmap Page(int width, int height, params Rectangle[] strokes) =>
+            Page(PixelFormat.Format32bppArgb, width, height, strokes);
+
+        internal static Bitmap Page(PixelFormat format, int width, int height, params Rectangle[] strokes)
         {
-            var page = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            var page = new Bitmap(width, height, format);
             page.SetResolution(96, 96);
             using (var g = Graphics.FromImage(page))
             {

@@ -126,9 +126,13 @@ internal sealed class Image : IDisposable
    {
       get
       {
-         // Each call builds a new Bitmap over the locked buffer without copying pixels, so it is
-         // only usable while this Image stays locked and undisposed.
-         var bitmap = new Bitmap(Width, Height, _BitmapData.Stride, Pixelformat, _BitmapData.Scan0);
+         // Each call copies the locked rows into a new Bitmap: one built over the locked buffer
+         // itself reads 24 bpp rows as 32 bpp under Mono's GDI+.
+         var bitmap = new Bitmap(Width, Height, Pixelformat);
+         var data = bitmap.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.WriteOnly, Pixelformat);
+         for (var row = 0; row < Height; row++)
+            NativeMethods.CopyMemory(data.Scan0 + (row * data.Stride), Scanlines[row], (uint)data.Stride);
+         bitmap.UnlockBits(data);
          bitmap.SetResolution(HorizontalResolution, VerticalResolution);
          return bitmap;
       }
@@ -579,8 +583,7 @@ internal sealed class Image : IDisposable
 
    private PictureStatus Crop(Rectangle rect)
    {
-      // Copies through a temporary Bitmap view before ClearBitmap releases the buffer it points
-      // to.
+      // Copies the region out before ClearBitmap releases the buffer.
       var clonedBitmap = new Bitmap(rect.Width, rect.Height, Bitmap.PixelFormat);
       clonedBitmap.SetResolution(HorizontalResolution, VerticalResolution);
       CopyRegionIntoImage(Bitmap, rect, clonedBitmap, new Rectangle(0, 0, rect.Width, rect.Height));

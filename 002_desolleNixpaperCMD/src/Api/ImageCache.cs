@@ -135,7 +135,7 @@ public static class ImageCache
       ImageOrFilename imageOrFilename;
       if (images.TryGetValue(imageId, out imageOrFilename) && imageOrFilename.Content != null)
       {
-         // Returns a new Bitmap view on every call, tied to the lifetime of the cached Image.
+         // Returns a new copy of the cached Image on every call.
          return imageOrFilename.Content.Bitmap;
       }
       return null;
@@ -167,7 +167,7 @@ public static class ImageCache
                var encoderParameters = GetEncoderParameters(GetBitDepth(bitmap));
                bitmap.Save(stream, tiffCodecInfo, encoderParameters);
             }
-            images.TryAdd(id, new ImageOrFilename(filePath));
+            images.TryAdd(id, new ImageOrFilename(filePath, bitmap.HorizontalResolution, bitmap.VerticalResolution));
          }
          else
          {

@@ -25,6 +25,9 @@ internal sealed class ImageOrFilename : IDisposable
             // afterwards.
             using (var bitmap = new System.Drawing.Bitmap(FileName))
             {
+               // Mono's GDI+ writes TIFF files without a resolution, so the page's own is set again.
+               if (horizontalResolution > 0 && verticalResolution > 0)
+                  bitmap.SetResolution(horizontalResolution, verticalResolution);
                _Content = new Image(bitmap);
             }
          }
@@ -48,9 +51,14 @@ internal sealed class ImageOrFilename : IDisposable
       }
    }
 
-   public ImageOrFilename(string fileName)
+   private readonly float horizontalResolution;
+   private readonly float verticalResolution;
+
+   public ImageOrFilename(string fileName, float horizontalResolution, float verticalResolution)
    {
       FileName = fileName;
+      this.horizontalResolution = horizontalResolution;
+      this.verticalResolution = verticalResolution;
    }
 
    public ImageOrFilename(System.Drawing.Bitmap content)
