@@ -80,7 +80,7 @@ namespace de.solleNix.paperCMD.License.UI
             this.lbPassword.TabIndex = 0;
             this.lbPassword.Text = "Password:";
             // btnOK
-            this.OKButton.Location = new System.Drawing.Point(15, 62);
+            this.OKButton.Location = new System.Drawing.Point(15, 100);
             this.OKButton.Margin = new System.Windows.Forms.Padding(2, 17, 2, 17);
             this.OKButton.Name = "btnOK";
             this.OKButton.Size = new System.Drawing.Size(88, 38);
@@ -90,7 +90,7 @@ namespace de.solleNix.paperCMD.License.UI
             this.OKButton.Click += new System.EventHandler(Ok_Click);
             // btnCancel
             this.AbbruchButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.AbbruchButton.Location = new System.Drawing.Point(110, 62);
+            this.AbbruchButton.Location = new System.Drawing.Point(110, 100);
             this.AbbruchButton.Margin = new System.Windows.Forms.Padding(2, 17, 2, 17);
             this.AbbruchButton.Name = "btnCancel";
             this.AbbruchButton.Size = new System.Drawing.Size(88, 38);
@@ -124,7 +124,7 @@ namespace de.solleNix.paperCMD.License.UI
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 23F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.AbbruchButton;
-            this.ClientSize = new System.Drawing.Size(319, 120);
+            this.ClientSize = new System.Drawing.Size(319, 150);
             this.Controls.Add(this.password);
             this.Controls.Add(this.lbUser);
             this.Controls.Add(this.username);
