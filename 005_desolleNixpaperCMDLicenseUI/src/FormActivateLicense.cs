@@ -216,7 +216,7 @@ namespace de.solleNix.paperCMD.License.UI
 						switch (licenseType)
 						{
 							case 0:
-								result = this.licenser.CreateActivationRequest(userCount, tb_address.Text, ref requestText);
+								result = this.licenser.GenerateLicenseActivationRequest(userCount, tb_address.Text, ref requestText);
 								break;
 							case 1:
 								result = this.licenser.CreateTrialActivationRequest(ref requestText);
@@ -268,9 +268,9 @@ namespace de.solleNix.paperCMD.License.UI
 						if (this.radioBtn_licenseFull.Checked)
 							result = this.licenser.ActivateOffline(licenseKey);
 						else if (this.radioBtn_licenseTrial.Checked)
-							result = this.licenser.ActivateTrialOffline(licenseKey);
+							result = this.licenser.ActivateOffline(licenseKey);
 						else
-							result = this.licenser.ActivateDemoOffline(licenseKey);
+							result = this.licenser.ActivateOffline(licenseKey);
 					}
 					goAction(Actions.Next, result);
 				}
@@ -390,6 +390,8 @@ namespace de.solleNix.paperCMD.License.UI
 					if (action == Actions.Next)
 					{
 						panel_wait.Visible = true;
+						button_activate_next.Enabled = false;
+						button_activate_back.Enabled = false;
 					}
 					else
 					{
@@ -415,6 +417,7 @@ namespace de.solleNix.paperCMD.License.UI
 					else
 					{
 						panel_license.Visible = true;
+						button_activate_next.Enabled = true;
 					}
 					this.Text = licenser.ToString();
 					this.ResumeLayout();
@@ -508,7 +511,7 @@ namespace de.solleNix.paperCMD.License.UI
 			// Only a full license needs customer data, so Next is enabled straight away for trial
 			// and demo and left to isDataInPage for full.
 			this.grp_Roo.Enabled = this.radioBtn_licenseFull.Checked;
-			this.button_activate_next.Enabled = !this.radioBtn_licenseFull.Checked;
+			this.button_activate_next.Enabled = !this.radioBtn_licenseFull.Checked || isDataInPage();
 		}
 		
 		private void radioBtn_NoNetwork_CheckedChanged(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -7,17 +8,41 @@ using Xunit;
 
 namespace paperCMD.Tests.LicenseUI
 {
-    /// <summary>Runs a form test on its own STA thread under Xvfb and fails instead of hanging.</summary>
+    /// <summary>
+    /// Runs the form tests one after another on one STA thread under Xvfb (Mono's WinForms posts
+    /// worker completions to the first UI thread) and fails a test instead of hanging.
+    /// </summary>
     internal static class Ui
     {
-        public static void Run(Action body, int seconds = 60)
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private static Exception handlerError;
+
+        static Ui()
         {
-            Exception error = null;
-            var thread = new Thread(() => { try { body(); } catch (Exception e) { error = e; } });
+            var thread = new Thread(() =>
+            {
+                // An exception in a handler of a form fails the test instead of opening a dialog.
+                Application.ThreadException += (s, e) => { handlerError = e.Exception; };
+                foreach (Action action in work.GetConsumingEnumerable())
+                    action();
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(seconds)), "the form test did not finish in time");
+        }
+
+        public static void Run(Action body, int seconds = 60)
+        {
+            Exception error = null;
+            var finished = new ManualResetEventSlim();
+            work.Add(() =>
+            {
+                try { body(); } catch (Exception e) { error = e; }
+                error = error ?? handlerError;
+                handlerError = null;
+                finished.Set();
+            });
+            Assert.True(finished.Wait(TimeSpan.FromSeconds(seconds)), "the form test did not finish in time");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
@@ -31,7 +56,7 @@ namespace paperCMD.Tests.LicenseUI
         public static bool PumpUntil(Func<bool> done, int seconds = 15)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < end)
+            while (!done() && DateTime.Now < end && handlerError == null)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);

@@ -326,6 +326,34 @@ namespace de.solleNix.paperCMD.License
             }
         }
 
+        #region Activation wizard
+
+        /// <summary>
+        /// The machine code shown beside an offline activation request.
+        /// </summary>
+        public string MachineCode => SystemIdentity.GetMachineId();
+
+        public string ProductVersion => typeof(PaperCMDLicense).Assembly.GetName().Version.ToString();
+
+        public string SystemInformation => Environment.OSVersion.VersionString;
+
+        /// <summary>
+        /// Trial and demo requests carry no licence ID or password; the server's answer decides.
+        /// </summary>
+        public bool CreateTrialActivationRequest(ref string request) => GenerateLicenseActivationRequest(0, string.Empty, ref request);
+
+        public bool CreateDemoActivationRequest(ref string request) => GenerateLicenseActivationRequest(0, string.Empty, ref request);
+
+        /// <summary>
+        /// Trial and demo activations carry no licence ID or password, so they succeed only when the
+        /// licence is valid afterwards.
+        /// </summary>
+        public bool ActivateTrialOnline() => ActivateOnline(0, string.Empty) && IsValid();
+
+        public bool ActivateDemoOnline() => ActivateOnline(0, string.Empty) && IsValid();
+
+        #endregion
+
         internal sealed partial class LicenseCore : WritableLicense
         {
             private WebServiceHelper xhelper;
