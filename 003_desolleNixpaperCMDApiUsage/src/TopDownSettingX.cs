@@ -10,10 +10,10 @@ namespace de.solleNix.paperCMD.Api.Usage
     /// </summary>
     public class TopDownSettingX
     {
-        public int Resolution { get; }
+        public int Resolution { get; set; }
 
-        public int Threshhold { get; }
+        public int Threshhold { get; set; }
 
-        public ColorFormat ColorFormat { get; }
+        public ColorFormat ColorFormat { get; set; }
     }
 }

@@ -57,7 +57,8 @@ namespace paperCMD.Tests.Usage
         {
             var processor = new ImageProcessor(gdp, folder);
             Filing pdf = new Filing("pdf", FileType.Pdf) { FilingSetting = { NeedsOcr = true, OCRLanguage = OCRLanguage.English } };
-            Filing tiff = new Filing("tiff"), refused = new Filing("refused") { Refuses = true };
+            Filing tiff = new Filing("tiff") { FilingSetting = { NeedsTopDown = true, TopDownSetting = { ColorFormat = ColorFormat.BlackAndWhite, Resolution = 48, Threshhold = 50 } } };
+            Filing refused = new Filing("refused") { Refuses = true };
             var resultProcessor = Processor(processor, tiff, pdf, refused);
             Directory.CreateDirectory(Path.Combine(folder, "retry"));
             foreach (var page in new[] { Page(marker: true, barcode: "DOC-7", reference: "4711", text: "Invoice"), Page(text: "Second page") })
@@ -70,8 +71,9 @@ namespace paperCMD.Tests.Usage
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf.Files[0], 0, 4));
             Assert.Contains("Invoice", pdf.Items[0].FullText);
             Assert.Contains("Second", pdf.Items[0].FullText);
-            using (var image = Image.FromStream(new MemoryStream(tiff.Files.Single())))
-                Assert.Equal(2, image.GetFrameCount(FrameDimension.Page));
+            // The TIFF filing's pages are made black and white at half the resolution first.
+            int id = gdp.CreateGdPictureImageFromStream(new MemoryStream(tiff.Files.Single()));
+            Assert.Equal(new object[] { 2, 1, 397, 48f }, new object[] { gdp.GetPageCount(id), gdp.GetBitDepth(id), gdp.GetWidth(id), gdp.GetHorizontalResolution(id) });
             Assert.Equal(name, tiff.Items[0].BaseName);
 
             var retried = Directory.GetFiles(Path.Combine(folder, "retry"), "*.xml");
