@@ -108,8 +108,11 @@ namespace paperCMD.Tests.Usage
             store.Add(result);
             store.Close();
             // Mono's store finds a certificate's key in the key container named by its hash.
-            using (var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(certificate.GetTbsCertificate())).Replace("-", "") }) { PersistKeyInCsp = true })
+            using (var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(certificate.GetTbsCertificate())).Replace("-", "") }))
+            {
                 key.ImportParameters(((RSA)result.PrivateKey).ExportParameters(true));
+                key.PersistKeyInCsp = true;
+            }
             return result;
         }
 
