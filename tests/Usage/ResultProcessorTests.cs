@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using de.solleNix.paperCMD.Api;
 using de.solleNix.paperCMD.Api.Setting;
 using de.solleNix.paperCMD.Api.Usage;
 using de.solleNix.paperCMD.Api.Usage.Setting;
 using de.solleNix.paperCMD.Api.Usage.Validation;
 using de.solleNix.paperCMD.Common;
-using de.solleNix.paperCMD.Core;
 using de.solleNix.paperCMD.IO;
 using GdPicture14;
 using Xunit;
@@ -24,7 +21,6 @@ namespace paperCMD.Tests.Usage
     /// </summary>
     public class ResultProcessorTests
     {
-
         readonly GdPictureImaging gdp = new GdPictureImaging();
         readonly ImageProcessor processor;
         readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
