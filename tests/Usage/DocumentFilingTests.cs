@@ -83,7 +83,7 @@ namespace paperCMD.Tests.Usage
         }
 
         /// <summary>A self-signed certificate with its key, put into the user's personal store.</summary>
-        static X509Certificate2 StoreCertificate()
+        static X509Certificate2 StoreCertificate(out CspParameters container)
         {
             var keys = new RsaKeyPairGenerator();
             keys.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
@@ -106,7 +106,8 @@ namespace paperCMD.Tests.Usage
             store.Add(result);
             store.Close();
             // Mono's store finds a certificate's key in the key container named by its hash.
-            using (var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(certificate.GetTbsCertificate())).Replace("-", "") }))
+            container = new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(certificate.GetTbsCertificate())).Replace("-", "") };
+            using (var key = new RSACryptoServiceProvider(container))
             {
                 key.ImportParameters(((RSA)result.PrivateKey).ExportParameters(true));
                 key.PersistKeyInCsp = true;
@@ -117,7 +118,7 @@ namespace paperCMD.Tests.Usage
         [Fact]
         public void SignsPdfAndTiffWithAStoreCertificate()
         {
-            var certificate = StoreCertificate();
+            var certificate = StoreCertificate(out var container);
             try
             {
                 var processor = new ImageProcessor(gdp, folder);
@@ -142,6 +143,8 @@ namespace paperCMD.Tests.Usage
                 store.Open(OpenFlags.ReadWrite);
                 store.Remove(certificate);
                 store.Close();
+                using (var key = new RSACryptoServiceProvider(container) { PersistKeyInCsp = false })
+                    key.Clear();
             }
         }
     }
