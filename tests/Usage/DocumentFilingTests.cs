@@ -66,7 +66,11 @@ namespace paperCMD.Tests.Usage
             var name = $"{DateTime.Now:yyyyMMdd}_4711_DOC-72";
             Assert.Equal(new[] { name }, pdf.Items.Select(i => i.BaseName));
             Assert.Equal(FileType.Pdf, pdf.Items[0].FileType);
-            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf.Files[0], 0, 4));
+            using (var reader = new GdPicturePDF())
+            {
+                Assert.Equal(GdPictureStatus.OK, reader.LoadFromStream(new MemoryStream(pdf.Files[0]), false));
+                Assert.Equal(2, reader.GetPageCount());
+            }
             Assert.Contains("Invoice", pdf.Items[0].FullText);
             Assert.Contains("Second", pdf.Items[0].FullText);
             // The TIFF filing's pages are made black and white at half the resolution first.
