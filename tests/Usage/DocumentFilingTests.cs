@@ -105,10 +105,6 @@ namespace paperCMD.Tests.Usage
             var bytes = new MemoryStream();
             pkcs12.Save(bytes, "pw".ToCharArray(), new SecureRandom());
             var result = new X509Certificate2(bytes.ToArray(), "pw", X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable);
-            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(result);
-            store.Close();
             // Mono's store finds a certificate's key in the key container named by its hash.
             container = new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(certificate.GetTbsCertificate())).Replace("-", "") };
             using (var key = new RSACryptoServiceProvider(container))
@@ -116,6 +112,10 @@ namespace paperCMD.Tests.Usage
                 key.ImportParameters(((RSA)result.PrivateKey).ExportParameters(true));
                 key.PersistKeyInCsp = true;
             }
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(result);
+            store.Close();
             return result;
         }
 
