@@ -22,9 +22,14 @@ using static paperCMD.Tests.Usage.UsagePages;
 
 namespace paperCMD.Tests.Usage
 {
+    /// <summary>Runs alone: Mono keeps certificate keys beside the data protection keys of other tests.</summary>
+    [CollectionDefinition("store", DisableParallelization = true)]
+    public class StoreCollection { }
+
     /// <summary>
     /// Behind the licence check: documents read, built, OCR'd, signed and filed by the document chain.
     /// </summary>
+    [Collection("store")]
     public class DocumentFilingTests
     {
         readonly GdPictureImaging gdp = new GdPictureImaging();
