@@ -15,7 +15,7 @@ namespace de.solleNix.paperCMD.Api.Usage
     /// <summary>
     /// Collects one output document's page images, builds it as TIFF or PDF in documentStream,
     /// optionally signs it, and exports it or falls back to an XML retry item. Dispose releases the
-    /// page images, the OCR PDF and the shared imaging instance passed in.
+    /// page images and the PDF last used; the imaging instance passed in is shared and stays.
     /// </summary>
     public class MyFilingDocument : IDisposable
     {
@@ -311,11 +311,13 @@ namespace de.solleNix.paperCMD.Api.Usage
         }
 
         /// <summary>
-        /// Reloads the pdf field from the built document, signs it into a new stream, and replaces
-        /// documentStream with the signed bytes. If signing fails the unsigned stream is kept.
+        /// Loads the built document into a new pdf (the OCR PDF is disposed by the document by now),
+        /// signs it into a new stream, and replaces documentStream with the signed bytes. If
+        /// signing fails the unsigned stream is kept.
         /// </summary>
         private GdPictureStatus SignPdf()
         {
+            pdf = new GdPicturePDF();
             documentStream.Position = 0;
             GdPictureStatus result = pdf.LoadFromStream(documentStream, false);
             using (var signedOutputStream = new MemoryStream())
@@ -603,9 +605,6 @@ namespace de.solleNix.paperCMD.Api.Usage
                     }
 
                     logger.Debug($"gdp !=null = {gdp != null}");
-                    // Disposes the imaging instance passed to the constructor, so it can't be used
-                    // by others after this object is disposed.
-                    gdp.Dispose();
                 }
 
                 logger.Debug($"documentStream !=null = {documentStream != null}");

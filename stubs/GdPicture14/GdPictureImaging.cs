@@ -18,13 +18,14 @@ namespace GdPicture14
         private GdPictureStatus stat = GdPictureStatus.OK;
         private Rectangle? roi;
         private readonly List<BarcodeFound> barcodes = new List<BarcodeFound>();
+        private bool disposed;
 
         /// <summary>Status of the last call made on this instance.</summary>
         public GdPictureStatus GetStat() => stat;
 
         private GdPictureStatus Run(int imageId, Action<StoredImage> action)
         {
-            StoredImage image = ImageStore.Get(imageId);
+            StoredImage image = disposed ? null : ImageStore.Get(imageId);
             if (image == null)
             {
                 return stat = GdPictureStatus.InvalidParameter;
@@ -772,11 +773,12 @@ namespace GdPicture14
             return value;
         }
 
-        /// <summary>Images live in the process-wide store and stay there; this only drops this instance's barcode results.</summary>
+        /// <summary>Images live in the process-wide store and stay there; the instance drops its barcode results and works on no image any more.</summary>
         public void Dispose()
         {
             barcodes.Clear();
             roi = null;
+            disposed = true;
         }
     }
 }

@@ -38,6 +38,7 @@ namespace GdPicture14
         private string signatureLocation = string.Empty;
         private string signatureContact = string.Empty;
         private PdfMessageDigestType digest = PdfMessageDigestType.SHA256;
+        private bool disposed;
 
         /// <summary>Raised when OcrPages has finished all pages.</summary>
         public event OcrPagesDoneEventHandler OcrPagesDone;
@@ -67,6 +68,10 @@ namespace GdPicture14
 
         public GdPictureStatus NewPDF(PdfConformance conformance)
         {
+            if (disposed)
+            {
+                return stat = GdPictureStatus.InvalidParameter;
+            }
             CloseDocument();
             document = new PdfDocument();
             page = 0;
@@ -76,6 +81,10 @@ namespace GdPicture14
         /// <summary>Loads a PDF from the stream's current position to its end.</summary>
         public GdPictureStatus LoadFromStream(Stream stream, bool ownStream)
         {
+            if (disposed)
+            {
+                return stat = GdPictureStatus.InvalidParameter;
+            }
             CloseDocument();
             try
             {
@@ -621,10 +630,12 @@ namespace GdPicture14
             return string.Join(Environment.NewLine, lines);
         }
 
+        /// <summary>Releases the document; a disposed instance loads and makes none again.</summary>
         public void Dispose()
         {
             CloseDocument();
             certificate = null;
+            disposed = true;
         }
     }
 }

@@ -78,7 +78,8 @@ namespace paperCMD.Tests.Usage
             }
             Assert.Contains("Invoice", pdf.Items[0].FullText);
             Assert.Contains("Second", pdf.Items[0].FullText);
-            // The TIFF filing's pages are made black and white at half the resolution first.
+            // The TIFF filing's pages are made black and white at half the resolution first; the
+            // host's imaging still works once the document is disposed.
             int id = gdp.CreateGdPictureImageFromStream(new MemoryStream(tiff.Files.Single()));
             Assert.Equal(new object[] { 2, 1, 397, 48f }, new object[] { gdp.GetPageCount(id), gdp.GetBitDepth(id), gdp.GetWidth(id), gdp.GetHorizontalResolution(id) });
             Assert.Equal(name, tiff.Items[0].BaseName);
@@ -139,6 +140,7 @@ namespace paperCMD.Tests.Usage
                     Assert.True(resultProcessor.Post(Analyze(processor, page)));
                 resultProcessor.Complete();
 
+                // Signed after the document's OCR PDFs are disposed.
                 var signedPdf = System.Text.Encoding.ASCII.GetString(pdf.Files.Single());
                 Assert.StartsWith("%PDF", signedPdf);
                 Assert.Contains("/ByteRange", signedPdf);
