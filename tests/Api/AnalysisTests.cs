@@ -82,6 +82,20 @@ namespace paperCMD.Tests.Api
         }
 
         [Fact]
+        public void LoggingLeavesTheSearchAndThePageAsTheyAre()
+        {
+            var processor = new InternalImageProcessor();
+            var id = processor.Add(Pages.Page(200, 200, new Rectangle(60, 60, 19, 76)));
+            var command = new PaperCOMMAND(processor, id, Pages.Setting(writeLog: true), 5);
+
+            var found = command.SearchForVerticalMarkers().Concat(command.SearchForHorizontalMarkers());
+
+            Assert.Equal(new Rectangle(60, 60, 19, 76), Assert.Single(found).FoundRectangle);
+            var painted = Enumerable.Range(0, 200 * 200).Count(i => Pages.Pixel(processor, id, i % 200, i / 200).ToArgb() != Color.White.ToArgb());
+            Assert.Equal(19 * 76, painted);
+        }
+
+        [Fact]
         public void TemplateSortsRectanglesIntoAreasAndSetsAmbiguousOnesApart()
         {
             var processor = new InternalImageProcessor();

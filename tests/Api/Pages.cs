@@ -49,7 +49,7 @@ namespace paperCMD.Tests.Api
             }
         }
 
-        internal static PaperCMDSetting Setting(bool erase = false) =>
-            new PaperCMDSetting(new List<ColorDefinition> { Rainbow }, 30, 3, 11, 3, 1.5f, erase, false, 0.7f);
+        internal static PaperCMDSetting Setting(bool erase = false, bool writeLog = false) =>
+            new PaperCMDSetting(new List<ColorDefinition> { Rainbow }, 30, 3, 11, 3, 1.5f, erase, writeLog, 0.7f);
     }
 }

@@ -336,7 +336,7 @@ namespace de.solleNix.paperCMD.Api
 				}
 				// In debug mode every non-marker pixel that is checked is painted into the page
 				// image, so debug runs change the image.
-				if (Setting.WriteLog) ip.PixelSetColor(imageId, x, y, Color.Red);
+				if (Setting.Debug) ip.PixelSetColor(imageId, x, y, Color.Red);
 				if (found > 0) return found;
 				found = 0;
 			}
@@ -355,7 +355,7 @@ namespace de.solleNix.paperCMD.Api
 					if (found == 0) found = y;
 					continue;
 				}
-				if (Setting.WriteLog) ip.PixelSetColor(imageId, x, y, Color.Blue);
+				if (Setting.Debug) ip.PixelSetColor(imageId, x, y, Color.Blue);
 				if (found > 0) return found;
 				found = 0;
 			}
@@ -398,7 +398,7 @@ namespace de.solleNix.paperCMD.Api
 						contour = PointSearch(x, i, intMargin, 4, ref start, ref cursor, true);
 						if (contour.Count >= minPoints && contour.Count <= intMaxContourPoints) {
 							offset = EmbeddedData.GetInt(16);
-							Crossmarker(contour, out corners, out width, out height, out angle, Setting.WriteLog);
+							Crossmarker(contour, out corners, out width, out height, out angle, Setting.Debug);
 							// The float division keeps a height of 0 from throwing. It yields
 							// Infinity, which passes the ratio test.
 							if ((float)width / height > lngMinRatio) {
@@ -457,7 +457,7 @@ namespace de.solleNix.paperCMD.Api
 						if (contour.Count >= minPoints && contour.Count <= intMaxContourPoints) {
 							offset = EmbeddedData.GetInt(16);
 							bool execute = false;
-							execute = Setting.WriteLog;
+							execute = Setting.Debug;
 							Crossmarker(contour, out corners, out width, out height, out angle, execute);
 							if ((float)width / height > lngMinRatio) {
 								// Vertical lines accept an exact angle value or one of two angle
@@ -497,7 +497,7 @@ namespace de.solleNix.paperCMD.Api
 
 		private void DrawCross (List<Point> contour)
 		{
-			if (!Setting.WriteLog) return;
+			if (!Setting.Debug) return;
 			foreach (Point point in contour) {
 				ip.PixelSetColor(imageId, point.X, point.Y, Color.Lime);
 			}
@@ -641,7 +641,7 @@ namespace de.solleNix.paperCMD.Api
 			int cloneWidth = ip.GetWidth(cloneId);
 			int cloneHeight = ip.GetHeight(cloneId);
 
-			if (Setting.WriteLog) {
+			if (Setting.Debug) {
 				if (angle > EmbeddedData.GetFloat(10) && angle > EmbeddedData.GetFloat(11)) {
 					cloneWidth = cloneHeight;
 					cloneHeight = ip.GetWidth(cloneId);
@@ -688,7 +688,7 @@ namespace de.solleNix.paperCMD.Api
 						blue += row[index];
 						green += row[index + 1];
 						red += row[index + 2];
-						if (Setting.WriteLog) {
+						if (Setting.Debug) {
 							row[index] = (byte)EmbeddedData.GetInt(18);
 							row[index + 1] = (byte)EmbeddedData.GetInt(18);
 							row[index + 2] = (byte)EmbeddedData.GetInt(18);
@@ -697,7 +697,7 @@ namespace de.solleNix.paperCMD.Api
 				}
 			}
 
-			if (Setting.WriteLog) ip.DrawPictureImage(cloneId, imageId, 0, 0, right - left, bottom - top, InterpolationMode.Default);
+			if (Setting.Debug) ip.DrawPictureImage(cloneId, imageId, 0, 0, right - left, bottom - top, InterpolationMode.Default);
 
 			// Avoids division by zero. With no marker pixels, maincolor becomes 0,0,0.
 			if (black == 0) black = 1;

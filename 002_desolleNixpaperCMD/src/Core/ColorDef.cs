@@ -168,6 +168,10 @@ namespace de.solleNix.paperCMD.Core
         public float DetectionAspectRatio { get; private set; }
 		public float DetectionMinFillRatio { get; private set; }
         public bool WriteLog { get; private set; }
+        /// <summary>
+        /// Paints the search's scan lines, outlines and clones into the page; nothing sets it.
+        /// </summary>
+        public bool Debug { get; private set; }
         public bool EraseMarker { get; private set; }
         public System.Collections.Generic.List<ColorDefinition> ValidColors { get; private set; }
         /// <summary>
