@@ -109,6 +109,21 @@ namespace paperCMD.Tests.Mail
             Assert.Equal(SendResult.ServerNotFound, server.SendTestmessage("Test", "", "scanner@example.test", "admin@example.test"));
         }
 
+        [Fact]
+        public void SendTestmessage_UseStartTls_AsksForStartTlsAfterAPlainGreeting()
+        {
+            using (SmtpFake fake = new SmtpFake { OfferStartTls = true })
+            {
+                SMTPServer server = new SMTPServer();
+                server.ChainSetServer("127.0.0.1", fake.Port);
+                server.ChainConfigureConnection(SecurityProtocol.Auto, SslStartupMode.UseStartTls);
+
+                server.SendTestmessage("Test", "", "scanner@example.test", "admin@example.test");
+
+                Assert.True(fake.StartTlsAsked);
+            }
+        }
+
         [Theory]
         [InlineData("scanner@example.test", null, false, AuthenticationMethods.None, null, SendResult.SenderRefused)]
         [InlineData(null, "admin@example.test", false, AuthenticationMethods.None, null, SendResult.ReceiverRefused)]

@@ -15,7 +15,7 @@ namespace paperCMD.Tests.Mail
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         public readonly List<(string From, List<string> To, MimeMessage Message)> Mails = new List<(string, List<string>, MimeMessage)>();
         public string RefuseSender, RefuseRecipient;
-        public bool OfferAuth;
+        public bool OfferAuth, OfferStartTls, StartTlsAsked;
 
         public SmtpFake()
         {
@@ -48,7 +48,9 @@ namespace paperCMD.Tests.Mail
                 string command = line.ToUpperInvariant();
                 string address = line.Contains("<") ? line.Substring(line.IndexOf('<') + 1).TrimEnd('>') : null;
                 if (command.StartsWith("EHLO"))
-                    writer.WriteLine(OfferAuth ? "250-fake\r\n250 AUTH PLAIN" : "250 fake");
+                    writer.WriteLine(OfferAuth ? "250-fake\r\n250 AUTH PLAIN" : OfferStartTls ? "250-fake\r\n250 STARTTLS" : "250 fake");
+                else if (command == "STARTTLS")
+                { StartTlsAsked = true; writer.WriteLine("454 4.7.0 TLS not available"); }
                 else if (command.StartsWith("AUTH"))
                     writer.WriteLine("535 5.7.8 Authentication credentials invalid");
                 else if (command.StartsWith("MAIL FROM:"))

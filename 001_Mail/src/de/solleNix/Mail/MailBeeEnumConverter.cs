@@ -12,12 +12,6 @@ namespace de.solleNix.Mail
 
         public static MailBee.Security.SslStartupMode ToSslStartupMode(de.solleNix.Mail.SslStartupMode value)
         {
-            // A value equal to MailBee's UseStartTls is mapped to OnConnect, so STARTTLS can never
-            // be selected through this method.
-            if ((int)value == (int)MailBee.Security.SslStartupMode.UseStartTls)
-            {
-                return MailBee.Security.SslStartupMode.OnConnect;
-            }
             return (MailBee.Security.SslStartupMode)value;
         }
 
