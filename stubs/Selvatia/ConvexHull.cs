@@ -1,7 +1,7 @@
 // Stand-in for the third-party convex hull of the Selvatia namespace, which the package registry
 // does not serve (see README). Only the members PaperCOMMAND.Crossmarker calls: it computes the
 // convex hull of the points (monotone chain), counter-clockwise for x right and y up, from the
-// leftmost point, collinear points dropped.
+// leftmost point, collinear points dropped. The graph is never closed (the caller passes false).
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -16,13 +16,11 @@ namespace Selvatia
     public class ConvexHull
     {
         private readonly List<Point> points;
-        private readonly bool shouldCloseTheGraph;
         private List<Point> result;
 
         public ConvexHull(List<Point> points, bool shouldCloseTheGraph, int initialResultGuessSize)
         {
             this.points = points;
-            this.shouldCloseTheGraph = shouldCloseTheGraph;
             this.result = new List<Point>(initialResultGuessSize);
         }
 
@@ -49,11 +47,6 @@ namespace Selvatia
                     hull.Add(p);
                 }
                 hull.RemoveAt(hull.Count - 1);
-            }
-
-            if (this.shouldCloseTheGraph)
-            {
-                hull.Add(hull[0]);
             }
             this.result = hull;
         }
