@@ -131,7 +131,9 @@ internal sealed class Image : IDisposable
          var bitmap = new Bitmap(Width, Height, Pixelformat);
          var data = bitmap.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.WriteOnly, Pixelformat);
          for (var row = 0; row < Height; row++)
+         {
             NativeMethods.CopyMemory(data.Scan0 + (row * data.Stride), Scanlines[row], (uint)data.Stride);
+         }
          bitmap.UnlockBits(data);
          bitmap.SetResolution(HorizontalResolution, VerticalResolution);
          return bitmap;

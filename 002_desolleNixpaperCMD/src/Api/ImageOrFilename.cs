@@ -27,7 +27,9 @@ internal sealed class ImageOrFilename : IDisposable
             {
                // Mono's GDI+ writes TIFF files without a resolution, so the page's own is set again.
                if (horizontalResolution > 0 && verticalResolution > 0)
+               {
                   bitmap.SetResolution(horizontalResolution, verticalResolution);
+               }
                _Content = new Image(bitmap);
             }
          }
