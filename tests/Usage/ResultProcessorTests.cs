@@ -124,6 +124,20 @@ namespace paperCMD.Tests.Usage
         }
 
         [Fact]
+        public void AFailingPageGoesToTheAreasFailureFilingWhereItsRuleHasNone()
+        {
+            Filing marked = new Filing("marked"), failed = new Filing("failed"), rest = new Filing("rest");
+            var resultProcessor = new ResultProcessor(Settings(rest, false, new ResultValidationSetting(MarkerArea) { Settings = { Regex(@"^DOC-\d+$") } },
+                AreaFiling(MarkerArea, AssignedFor.NewDocument, marked), AreaFiling(MarkerArea, AssignedFor.ResultValidationFailure, failed)),
+                new Setting(), gdp, processor, folder, folder, "test");
+            Assert.True(resultProcessor.Post(Analyze(processor, Page(marker: true))));
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => resultProcessor.Complete()).Wait(60000));
+            Assert.Equal(new[] { 1 }, failed.Items.Select(i => i.PageCount));
+            Assert.Empty(marked.Items);
+        }
+
+        [Fact]
         public void ReadsBarcodesPerAreaAndKeepsThoseTheAreaAccepts()
         {
             int id = processor.Add(Page(barcode: "DOC-42"));
@@ -171,7 +185,7 @@ namespace paperCMD.Tests.Usage
         {
             var failure = new Filing("failure");
             var barcode = Regex("^A");
-            var reference = new DRValidationSetting { ValidatorSettings = { new DRRegexValidationSetting { RecognitionValidator = RecognitionValidatorType.RegularExpression, RegexPattern = @"^\d+$" } } };
+            var reference = new DRValidationSetting { ValidatorSettings = { new DRRegexValidationSetting { RegexPattern = @"^\d+$" } } };
             var stored = new ResultValidationSetting(3) { SettingIdentifiers = { barcode.Identifier, reference.Identifier }, LinkTypes = { ValidationLinkType.OR }, ValidationFailureFilingName = "failure" };
             var processingSetting = new ProcessingSetting(new List<ResultValidationSetting> { stored }, new List<IDocumentReferenceAreaOCRSetting>(),
                 failure, failure, new AreaToSplitterIndexToFilings[0], null, null, new IRecognitionResultValidationSetting[] { barcode, reference }, null, false)
@@ -185,6 +199,8 @@ namespace paperCMD.Tests.Usage
             stored.LinkTypes[0] = ValidationLinkType.AND;
             Assert.False(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("B").BarcodeRectangles, OCRResults = ocr }, new ValidationResult()));
             Assert.True(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("A").BarcodeRectangles, OCRResults = ocr }, new ValidationResult()));
+            // A reference rule made with only its pattern checks it.
+            Assert.False(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("A").BarcodeRectangles, OCRResults = { new OCRResult(null, "ABCD") } }, new ValidationResult()));
         }
     }
 }

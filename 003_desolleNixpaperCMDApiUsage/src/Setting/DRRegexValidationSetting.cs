@@ -4,14 +4,14 @@ using de.solleNix.paperCMD.Common;
 namespace de.solleNix.paperCMD.Api.Usage.Setting
 {
     /// <summary>
-    /// Regex document-reference setting. RecognitionValidator defaults to the enum's zero value, so
-    /// the factory picks whichever type that is unless it is set.
+    /// Regex document-reference setting. RecognitionValidator starts at RegularExpression, so the
+    /// factory builds a regex validator unless another type is set.
     /// </summary>
     public class DRRegexValidationSetting : IDRRegexValidationSetting, IValidationSetting
     {
         #region Private Fields
         private string regexPattern = string.Empty;
-        private RecognitionValidatorType recognitionValidator;
+        private RecognitionValidatorType recognitionValidator = RecognitionValidatorType.RegularExpression;
         #endregion Private Fields
 
         #region Public Constructors

@@ -41,9 +41,8 @@ namespace de.solleNix.paperCMD.Api.Usage.Validation
             {
                 return;
             }
-            // The setting is always non-null at this point, so the failure filing always comes
-            // from the setting and the area lookup is never evaluated.
-            failureFiling = resultValidationSetting != null ? resultValidationSetting.FailureFiling : areaToSplitterIndexToFilings.Where(a => a.ColorToFilings.SplitterIndex == paperCMD.Common.AssignedFor.ResultValidationFailure).FirstOrDefault().ColorToFilings.Filings[0];
+            // Without a failure filing of its own the areas' ResultValidationFailure filing is used, if any.
+            failureFiling = resultValidationSetting.FailureFiling != null ? resultValidationSetting.FailureFiling : areaToSplitterIndexToFilings.Where(a => a.ColorToFilings.SplitterIndex == paperCMD.Common.AssignedFor.ResultValidationFailure).FirstOrDefault()?.ColorToFilings.Filings[0];
             // Setting types other than barcode or document reference are skipped silently.
             foreach (var setting in resultValidationSetting.Settings.Where(s => s != null))
             {
