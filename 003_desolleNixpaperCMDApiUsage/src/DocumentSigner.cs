@@ -17,6 +17,12 @@ namespace de.solleNix.paperCMD.Api.Usage
         private static Logger logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
+        /// Keeps every byte of the signature and certificate in the IPTC text: Windows' ANSI code
+        /// page does, Mono's UTF-8 default does not, so Latin-1 stands in for it there.
+        /// </summary>
+        private static readonly Encoding TagEncoding = Encoding.Default.CodePage == Encoding.UTF8.CodePage ? Encoding.GetEncoding(28591) : Encoding.Default;
+
+        /// <summary>
         /// Sign a GdPicturePdf using the given certificate.
         /// </summary>
         /// <param name="pdf">PDF to sign.</param>
@@ -81,10 +87,10 @@ namespace de.solleNix.paperCMD.Api.Usage
             RSACryptoServiceProvider privateKey = (RSACryptoServiceProvider)cert.PrivateKey;
             string oid = CryptoConfig.MapNameToOID("SHA1");
             byte[] hext = privateKey.SignHash(simage, oid);
-            string hex = Encoding.Default.GetString(hext);
+            string hex = TagEncoding.GetString(hext);
             gdp.IPTCSetValueString(imageId, IPTCTags.IPTCTagSpecialInstructions, hex);
             byte[] cer = cert.Export(X509ContentType.Cert);
-            string cerstr = Encoding.Default.GetString(cer);
+            string cerstr = TagEncoding.GetString(cer);
             gdp.IPTCSetValueString(imageId, IPTCTags.IPTCTagCaption, cerstr);
 
             return GdPictureStatus.OK;

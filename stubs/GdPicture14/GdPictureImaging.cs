@@ -632,12 +632,15 @@ namespace GdPicture14
 
         // ---- IPTC (application record data sets, written to and read from TIFF files) ------------
 
-        /// <summary>Sets the data set (replacing an earlier value of the same tag) to the text's UTF-8 bytes.</summary>
+        /// <summary>
+        /// Sets the data set (replacing an earlier value of the same tag) to the text's single-byte
+        /// form: the ANSI code page on Windows, Latin-1 where the default is UTF-8 (Mono).
+        /// </summary>
         public GdPictureStatus IPTCSetValueString(int imageId, IPTCTags tag, string value)
         {
             return Run(imageId, image =>
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
+                byte[] bytes = (Encoding.Default.CodePage == Encoding.UTF8.CodePage ? Encoding.GetEncoding(28591) : Encoding.Default).GetBytes(value ?? string.Empty);
                 int index = image.Iptc.FindIndex(entry => entry.Key == tag);
                 var entry = new KeyValuePair<IPTCTags, byte[]>(tag, bytes);
                 if (index >= 0)

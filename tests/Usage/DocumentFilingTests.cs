@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using de.solleNix.paperCMD.Api.Setting;
@@ -146,7 +147,18 @@ namespace paperCMD.Tests.Usage
                 Assert.Contains("/ByteRange", signedPdf);
                 int id = gdp.CreateGdPictureImageFromStream(new MemoryStream(tiff.Files.Single()));
                 Assert.Equal(2, gdp.GetPageCount(id));
-                Assert.Contains(IPTCTags.IPTCTagCaption, Enumerable.Range(1, gdp.IPTCCount(id)).Select(i => gdp.IPTCGetID(id, i)));
+                // The TIFF's signature verifies against its hash with the certificate stored beside it.
+                byte[] Tag(IPTCTags tag)
+                {
+                    int index = Enumerable.Range(1, gdp.IPTCCount(id)).Single(i => gdp.IPTCGetID(id, i) == tag);
+                    var value = new byte[gdp.IPTCGetLength(id, index)];
+                    gdp.IPTCGetValueBytes(id, index, ref value);
+                    return value;
+                }
+                var hash = (byte[])typeof(DocumentSigner).GetMethod("CalculateHash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { id, gdp });
+                var stored = new X509Certificate2(Tag(IPTCTags.IPTCTagCaption));
+                Assert.Equal(certificate.RawData, stored.RawData);
+                Assert.True(((RSACryptoServiceProvider)stored.PublicKey.Key).VerifyHash(hash, CryptoConfig.MapNameToOID("SHA1"), Tag(IPTCTags.IPTCTagSpecialInstructions)));
             }
             finally
             {
