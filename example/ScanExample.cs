@@ -67,7 +67,7 @@ namespace paperCMD.Example
                         var areas = Enumerable.Range(-1, 12).ToList();
                         var processingSetting = new ProcessingSetting(null, new List<IDocumentReferenceAreaOCRSetting>(), filing, filing,
                             areas.Select(a => new AreaToSplitterIndexToFilings { Area = a, ColorToFilings = { SplitterIndex = AssignedFor.NewDocument, Filings = { filing } } }),
-                            areas.Select(a => new BaseNamingSetting { Area = a, BaseNamingParts = new List<IBaseNamingPart> { new BaseNamingPart(TextReplacements.Time, "time") } }),
+                            areas.Select(a => new BaseNamingSetting { Area = a, DateFormat = "yyyy-MM-dd", TimeFormat = "HHmmssfff", BaseNamingParts = new List<IBaseNamingPart> { new BaseNamingPart(TextReplacements.Time, "time") } }),
                             null, null, new SeparationTemplateSetting(), false);
                         var resultProcessor = new ResultProcessor(processingSetting, setting, gdp, imageProcessor,
                             Path.Combine(output, "retry"), Path.Combine(output, "local"), Path.GetFileNameWithoutExtension(args[1]));
