@@ -1,8 +1,8 @@
 // Stand-in for ExtendedXmlSerializer's serializer (the package is not served by the registry):
 // writes an object's public readable properties as XML elements, recursively. Simple values are
 // text, byte arrays Base64, collections one element per item, null properties left out; each
-// object element names its runtime type. With references enabled, an object met again is written
-// as a reference to the id of its first element; without, a cycle is an error.
+// object element names its runtime type and an id; an object met again is written as a reference to
+// that id (the project always enables references).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,26 +18,18 @@ namespace ExtendedXmlSerializer
 {
     internal sealed class PropertySerializer : IExtendedXmlSerializer
     {
-        private readonly bool references;
-
-        public PropertySerializer(bool references)
-        {
-            this.references = references;
-        }
-
         public string Serialize(XmlWriterSettings settings, object instance)
         {
             var text = new Utf8StringWriter();
             using (XmlWriter writer = XmlWriter.Create(text, settings))
             {
                 var ids = new Dictionary<object, int>(ReferenceComparer.Instance);
-                var path = new HashSet<object>(ReferenceComparer.Instance);
-                Write(writer, instance == null ? "null" : Name(instance.GetType()), instance, ids, path);
+                Write(writer, instance == null ? "null" : Name(instance.GetType()), instance, ids);
             }
             return text.ToString();
         }
 
-        private void Write(XmlWriter writer, string name, object value, Dictionary<object, int> ids, HashSet<object> path)
+        private void Write(XmlWriter writer, string name, object value, Dictionary<object, int> ids)
         {
             writer.WriteStartElement(name);
             if (value == null)
@@ -59,37 +51,23 @@ namespace ExtendedXmlSerializer
             {
                 if (ids.TryGetValue(value, out int id))
                 {
-                    if (!references && path.Contains(value))
-                    {
-                        throw new InvalidOperationException("The object graph has a cycle; enable references to write it.");
-                    }
-                    if (references)
-                    {
-                        writer.WriteAttributeString("ref", id.ToString(CultureInfo.InvariantCulture));
-                        writer.WriteEndElement();
-                        return;
-                    }
+                    writer.WriteAttributeString("ref", id.ToString(CultureInfo.InvariantCulture));
+                    writer.WriteEndElement();
+                    return;
                 }
-                else
-                {
-                    id = ids.Count + 1;
-                    ids[value] = id;
-                }
+                id = ids.Count + 1;
+                ids[value] = id;
 
-                path.Add(value);
                 writer.WriteAttributeString("type", type.FullName);
-                if (references)
-                {
-                    writer.WriteAttributeString("id", id.ToString(CultureInfo.InvariantCulture));
-                }
+                writer.WriteAttributeString("id", id.ToString(CultureInfo.InvariantCulture));
 
                 if (value is IDictionary dictionary)
                 {
                     foreach (DictionaryEntry entry in dictionary)
                     {
                         writer.WriteStartElement("Item");
-                        Write(writer, "Key", entry.Key, ids, path);
-                        Write(writer, "Value", entry.Value, ids, path);
+                        Write(writer, "Key", entry.Key, ids);
+                        Write(writer, "Value", entry.Value, ids);
                         writer.WriteEndElement();
                     }
                 }
@@ -97,7 +75,7 @@ namespace ExtendedXmlSerializer
                 {
                     foreach (object item in items)
                     {
-                        Write(writer, item == null ? "Item" : Name(item.GetType()), item, ids, path);
+                        Write(writer, item == null ? "Item" : Name(item.GetType()), item, ids);
                     }
                 }
                 else
@@ -107,11 +85,10 @@ namespace ExtendedXmlSerializer
                         object propertyValue = property.GetValue(value);
                         if (propertyValue != null)
                         {
-                            Write(writer, property.Name, propertyValue, ids, path);
+                            Write(writer, property.Name, propertyValue, ids);
                         }
                     }
                 }
-                path.Remove(value);
             }
             writer.WriteEndElement();
         }

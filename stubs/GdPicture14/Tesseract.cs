@@ -40,18 +40,13 @@ namespace GdPicture14
             RegexOptions.Compiled);
 
         /// <summary>
-        /// Languages as tesseract names them ("eng+deu"): tesseract codes are kept, English language
-        /// names are turned into codes, and nothing at all means English.
+        /// Languages as tesseract names them ("eng+deu"): tesseract codes are kept, the language name
+        /// English (003's only language) is turned into its code, and nothing at all means English.
         /// </summary>
         public static string Languages(string languages)
         {
-            var names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-            {
-                ["english"] = "eng", ["german"] = "deu", ["deutsch"] = "deu", ["french"] = "fra", ["italian"] = "ita",
-                ["spanish"] = "spa", ["dutch"] = "nld", ["portuguese"] = "por", ["danish"] = "dan", ["swedish"] = "swe",
-            };
             string[] parts = (languages ?? string.Empty).Split(new[] { '+', ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(p => names.TryGetValue(p, out string code) ? code : p.ToLowerInvariant())
+                .Select(p => p.Equals("English", StringComparison.OrdinalIgnoreCase) ? "eng" : p.ToLowerInvariant())
                 .Distinct().ToArray();
             return parts.Length == 0 ? "eng" : string.Join("+", parts);
         }
