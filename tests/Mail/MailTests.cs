@@ -81,6 +81,21 @@ namespace paperCMD.Tests.Mail
         }
 
         [Fact]
+        public void Send_SkipsARefusedDocumentAndSendsTheRest()
+        {
+            using (SmtpFake fake = new SmtpFake { RefuseRecipient = "nobody@example.test" })
+            {
+                SMTPServer server = new SMTPServer();
+                server.ChainSetServer("127.0.0.1", fake.Port);
+                EmailDocument refused = Document("Invoice 2");
+                refused.Receiver[0] = "nobody@example.test";
+
+                Assert.Equal(2, server.Send(new[] { Document("Invoice 1"), refused, Document("Invoice 3") }));
+                Assert.Equal(new[] { "Invoice 1", "Invoice 3" }, fake.Mails.Select(m => m.Message.Subject));
+            }
+        }
+
+        [Fact]
         public void SendTestmessage_DeliversTestMail()
         {
             using (SmtpFake fake = new SmtpFake())

@@ -167,9 +167,19 @@ namespace de.solleNix.Mail
                         message.XMailer = "UNREADABLE";
                         smtp.Message = message;
                         // Only sends that succeed are counted, so for 3 documents with one
-                        // rejected, the result is 2.
-                        if (smtp.Send())
-                            successfullyConvertedEmails += 1;
+                        // rejected, the result is 2; a refused sender or recipient skips only
+                        // that document.
+                        try
+                        {
+                            if (smtp.Send())
+                                successfullyConvertedEmails += 1;
+                        }
+                        catch (MailBee.SmtpMail.MailBeeSmtpRefusedSenderException)
+                        {
+                        }
+                        catch (MailBee.SmtpMail.MailBeeSmtpRefusedRecipientException)
+                        {
+                        }
                     }
 
                 }
