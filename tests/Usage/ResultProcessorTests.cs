@@ -178,6 +178,12 @@ namespace paperCMD.Tests.Usage
             Assert.True(new BarcodeValidator(or).Validate(Barcodes("B2"), new ValidationResult()));
             Assert.False(new BarcodeValidator(or).Validate(Barcodes("C3"), new ValidationResult()));
             Assert.False(new BarcodeValidator(Regex(".")).Validate(Barcodes(), new ValidationResult()));
+            // A single rule decides alone under either link type.
+            var single = Regex("^A");
+            single.ValidationLinkType = ValidationLinkType.OR;
+            Assert.False(new BarcodeValidator(single).Validate(Barcodes("B1"), new ValidationResult()));
+            single.ValidationLinkType = ValidationLinkType.AND;
+            Assert.True(new BarcodeValidator(single).Validate(Barcodes("A1"), new ValidationResult()));
         }
 
         [Fact]
@@ -188,8 +194,7 @@ namespace paperCMD.Tests.Usage
             var reference = new DRValidationSetting { ValidatorSettings = { new DRRegexValidationSetting { RegexPattern = @"^\d+$" } } };
             var stored = new ResultValidationSetting(3) { SettingIdentifiers = { barcode.Identifier, reference.Identifier }, LinkTypes = { ValidationLinkType.OR }, ValidationFailureFilingName = "failure" };
             var processingSetting = new ProcessingSetting(new List<ResultValidationSetting> { stored }, new List<IDocumentReferenceAreaOCRSetting>(),
-                failure, failure, new AreaToSplitterIndexToFilings[0], null, null, new IRecognitionResultValidationSetting[] { barcode, reference }, null, false)
-            { NotRecognizedFilingName = "failure", LocalCacheFilingName = "failure" };
+                failure, failure, new AreaToSplitterIndexToFilings[0], null, null, new IRecognitionResultValidationSetting[] { barcode, reference }, null, false);
             processingSetting.ApplyFilings(new List<IFiling> { failure });
 
             var or = new RecognitionResultValidator(stored, null);
@@ -201,6 +206,12 @@ namespace paperCMD.Tests.Usage
             Assert.True(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("A").BarcodeRectangles, OCRResults = ocr }, new ValidationResult()));
             // A reference rule made with only its pattern checks it.
             Assert.False(new RecognitionResultValidator(stored, null).Validate(new RecognitionResult { BarcodeRectangles = Barcodes("A").BarcodeRectangles, OCRResults = { new OCRResult(null, "ABCD") } }, new ValidationResult()));
+            // A single rule decides alone under either link type, in the result and in the reference rule.
+            reference.ValidationLinkType = ValidationLinkType.OR;
+            var alone = new ResultValidationSetting(3) { Settings = { reference }, LinkTypes = { ValidationLinkType.OR }, FailureFiling = failure };
+            Assert.False(new RecognitionResultValidator(alone, null).Validate(new RecognitionResult { OCRResults = { new OCRResult(null, "ABCD") } }, new ValidationResult()));
+            reference.ValidationLinkType = alone.LinkTypes[0] = ValidationLinkType.AND;
+            Assert.True(new RecognitionResultValidator(alone, null).Validate(new RecognitionResult { OCRResults = ocr }, new ValidationResult()));
         }
     }
 }

@@ -240,6 +240,7 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
                 DocumentReferenceOcrSettings.AddRange(documentReferenceOcrSettings);
             }
             this.NotRecognizedFilingSetting = notRecognizedFilingSetting ?? throw new ArgumentNullException(nameof(notRecognizedFilingSetting));
+            this.NotRecognizedFilingName = notRecognizedFilingSetting.FilingName;
             // Both required filings must carry a FileHandling; the parameter name in the exception
             // is the literal "FileHandling".
             if(this.NotRecognizedFilingSetting.FileHandling == null)
@@ -247,6 +248,7 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
                 throw new ArgumentNullException("FileHandling");
             }
             this.LocalCacheFilingSetting = localCacheFilingSetting ?? throw new ArgumentNullException(nameof(localCacheFilingSetting));
+            this.LocalCacheFilingName = localCacheFilingSetting.FilingName;
             if(this.LocalCacheFilingSetting.FileHandling == null)
             {
                 throw new ArgumentNullException("FileHandling");

@@ -80,21 +80,19 @@ namespace de.solleNix.paperCMD.Api.Usage.Validation
                 case ValidationLinkType.NONE:
                     return lastResult;
 
-                // The second validator runs only when the first fails. It is indexed directly, so
-                // OR with a single validator throws ArgumentOutOfRangeException. Validators past
-                // the second are never run.
+                // The second validator runs only when the first fails; a single validator decides
+                // alone. Validators past the second are never run.
                 case ValidationLinkType.OR:
-                    if (lastResult)
+                    if (lastResult || Validators.Count < 2)
                     {
                         return lastResult;
                     }
                     recognitionResult.BarcodeRectangles = barcodeRectangles;
                     return Validators[1].Validate(recognitionResult, validationResult);
 
-                // The second validator runs only when the first passes, and it also needs at least
-                // two validators.
+                // The second validator runs only when the first passes, if there is one.
                 case ValidationLinkType.AND:
-                    if (!lastResult)
+                    if (!lastResult || Validators.Count < 2)
                     {
                         return lastResult;
                     }

@@ -74,17 +74,17 @@ namespace de.solleNix.paperCMD.Api.Usage.Validation
                 case ValidationLinkType.NONE:
                     return lastResult;
 
-                // OR and AND both read Validators[1] directly, so they need at least two
-                // validators. Any validators after that are ignored.
+                // OR and AND read Validators[1] when there is one; a single validator decides
+                // alone. Any validators after that are ignored.
                 case ValidationLinkType.OR:
-                    if (lastResult)
+                    if (lastResult || Validators.Count < 2)
                     {
                         return lastResult;
                     }
                     return Validators[1].Validate(recognitionResult, validationResult);
 
                 case ValidationLinkType.AND:
-                    if (!lastResult)
+                    if (!lastResult || Validators.Count < 2)
                     {
                         return lastResult;
                     }

@@ -94,16 +94,16 @@ namespace de.solleNix.paperCMD.Api.Usage.Validation
                 case ValidationLinkType.NONE:
                     return lastResult;
 
+                // A single validator decides alone under either link type.
                 case ValidationLinkType.OR:
-                    if (lastResult)
+                    if (lastResult || validators.Count < 2)
                     {
                         return lastResult;
                     }
-                    // OR with a single validator throws here because validators[1] does not exist.
                     return validators[1].Validate(recognitionResult, validationResult);
 
                 case ValidationLinkType.AND:
-                    if (!lastResult)
+                    if (!lastResult || validators.Count < 2)
                     {
                         return lastResult;
                     }
