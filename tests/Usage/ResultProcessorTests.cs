@@ -213,5 +213,20 @@ namespace paperCMD.Tests.Usage
             reference.ValidationLinkType = alone.LinkTypes[0] = ValidationLinkType.AND;
             Assert.True(new RecognitionResultValidator(alone, null).Validate(new RecognitionResult { OCRResults = ocr }, new ValidationResult()));
         }
+
+        [Fact]
+        public void CopiedSettingsKeepWhatTheOriginalHolds()
+        {
+            var result = new ResultValidationSetting(3) { SettingIdentifiers = { Guid.NewGuid() } };
+            Assert.Equal(result.SettingIdentifiers, new ResultValidationSetting(result).SettingIdentifiers);
+            var reference = new DocumentReferenceValidationSetting { AssignedFor = AssignedFor.NewDocument };
+            Assert.Equal(AssignedFor.NewDocument, new DocumentReferenceValidationSetting(reference).AssignedFor);
+
+            var request = new KIRequestSetting(3) { Name = "invoice" };
+            var copy = new KIRequestSetting(request);
+            Assert.Equal(new object[] { request.Identifier, "invoice", null }, new object[] { copy.Identifier, copy.Name, copy.KiServerSetting });
+            request.KiServerSetting = new KIServerSetting { Server = "http://127.0.0.1", APIKey = "sk-test" };
+            Assert.Equal("sk-test", new KIRequestSetting(request).KiServerSetting.APIKey);
+        }
     }
 }

@@ -57,8 +57,7 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
         }
 
         /// <summary>
-        /// Null falls back to the defaults. AssignedFor is not copied and keeps BaseNamingPart, and
-        /// FailureFiling is shared rather than copied.
+        /// Null falls back to the defaults. FailureFiling is shared rather than copied.
         /// </summary>
         public DocumentReferenceValidationSetting(IDocumentReferenceValidationSetting setting)
         {
@@ -66,6 +65,7 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
             {
                 setting = new DocumentReferenceValidationSetting();
             }
+            this.AssignedFor = setting.AssignedFor;
             this.RecognitionValidator = setting.RecognitionValidator;
             this.RegexPattern = setting.RegexPattern;
             this.OcrValidationAction = setting.OcrValidationAction;

@@ -88,18 +88,20 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
         public KIRequestSetting(int area)
         {
             this.Area = area;
-            // Each new request setting gets its own identifier; the copy constructor leaves
-            // Identifier at Guid.Empty and Name empty.
+            // Each new request setting gets its own identifier; the copy constructor keeps the
+            // source's identifier and name.
             this.Identifier = Guid.NewGuid();
         }
 
         public KIRequestSetting(KIRequestSetting copy)
         {
+            this.Identifier = copy.Identifier;
+            this.Name = copy.Name;
             this.Prompt = copy.Prompt;
             this.Area = copy.Area;
             // Clones the server setting so that changes to the copy do not reach the source; a
-            // null source server setting throws here.
-            this.KiServerSetting = new KIServerSetting(copy.KiServerSetting);
+            // copy without a server stays without one.
+            this.KiServerSetting = copy.KiServerSetting != null ? new KIServerSetting(copy.KiServerSetting) : null;
         }
     }
 }

@@ -76,8 +76,8 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
 
         public KIServerSetting(KIServerSetting copySetting)
         {
-            // APIKey is not copied, so a copy starts with an empty key.
             this.Server = copySetting.Server;
+            this.APIKey = copySetting.APIKey;
             this.Identifier = copySetting.Identifier;
             this.Port = copySetting.Port;
         }

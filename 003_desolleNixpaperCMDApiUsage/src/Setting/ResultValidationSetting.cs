@@ -143,11 +143,11 @@ namespace de.solleNix.paperCMD.Api.Usage.Setting
             this.ValidationFailureFilingName = copy.ValidationFailureFilingName;
             this.ValidationSettingIdentifier = copy.ValidationSettingIdentifier;
             this.Area = copy.Area;
-            // The filing reference is shared; the Settings and LinkTypes lists are copied, but
-            // their entries are not.
+            // The filing reference is shared; the identifier, Settings and LinkTypes lists are
+            // copied, but their entries are not.
             this.FailureFiling = copy.FailureFiling;
             this.ValidationAction = copy.ValidationAction;
-            // SettingIdentifiers is not copied, so the copy starts with an empty identifier list.
+            this.SettingIdentifiers = new List<Guid>(copy.SettingIdentifiers);
             this.Settings = new List<IRecognitionResultValidationSetting>(copy.Settings);
             this.LinkTypes = new List<ValidationLinkType>(copy.LinkTypes);
         }
