@@ -390,7 +390,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         }
 
         /// <summary>
-        /// Returns 0 when the pixels can't be set; the image created here is then not released. The
+        /// Returns 0 when the pixels can't be set; the image created here is then released. The
         /// resolution arguments are not used.
         /// </summary>
         public int Add(byte[] imageData, Size size, int bitDepth, float verticalResolution, float horizontalResolution)
@@ -398,6 +398,10 @@ namespace de.solleNix.paperCMD.Api.Usage
             int id = processor.CreateNewGdPictureImage(size.Width, size.Height, (short)bitDepth, Color.White);
 
             GdPictureStatus r = processor.SetPixelArrayByte(id, imageData, 0, 0, size.Width, size.Height);
+            if (r != GdPictureStatus.OK)
+            {
+                processor.ReleaseGdPictureImage(id);
+            }
             return r == GdPictureStatus.OK ? id : 0;
         }
 

@@ -68,8 +68,13 @@ namespace de.solleNix.paperCMD.Api.Usage
         private void InitOcr(bool secondRound = false)
         {
             // Sets up the engine for one run; the second round always uses best mode, whatever the
-            // setting says.
-            this.ocr = new GdPictureOCR { Context = GdPicture14.OCRContext.OCRContextMachinePrinted};
+            // setting says. A previous run's engine and results are released first.
+            if (this.ocr != null)
+            {
+                this.ocr.ReleaseOCRResults();
+                this.ocr.Dispose();
+            }
+            this.ocr = new GdPictureOCR { Context = this.ocrContext};
             this.ocr.GetStat();
 
             if (secondRound)
@@ -125,8 +130,12 @@ namespace de.solleNix.paperCMD.Api.Usage
                 this.ocrSetting = null;
             }
 
-            // The engine is released even when called from the finalizer; this throws if DoOcr
-            // never ran, because ocr is only created by InitOcr.
+            // The engine is released even when called from the finalizer; there is none before
+            // DoOcr has run, nor after a first Dispose.
+            if (this.ocr == null)
+            {
+                return;
+            }
             this.ocr.ReleaseOCRResults();
             this.ocr.ResetSelectedDictionaries();
             this.ocr.ResetParameters();

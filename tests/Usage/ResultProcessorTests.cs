@@ -228,5 +228,13 @@ namespace paperCMD.Tests.Usage
             request.KiServerSetting = new KIServerSetting { Server = "http://127.0.0.1", APIKey = "sk-test" };
             Assert.Equal("sk-test", new KIRequestSetting(request).KiServerSetting.APIKey);
         }
+
+        [Fact]
+        public void AnOcrEngineThatNeverRanIsDisposedTwiceWithoutFailing()
+        {
+            var ocr = new ImageProcessorPlus(folder, new OCRSetting());
+            ocr.Dispose();
+            ocr.Dispose();
+        }
     }
 }
