@@ -52,7 +52,7 @@ namespace de.solleNix.paperCMD.Api.Usage
                 return gdPictureStatus;
             }
 
-            gdPictureStatus = pdf.SetSignatureHash(PdfSignatureHash.PdfSignatureHashSHA1);
+            gdPictureStatus = pdf.SetSignatureHash(PdfSignatureHash.PdfSignatureHashSHA256);
             if (gdPictureStatus != GdPictureStatus.OK)
             {
                 return gdPictureStatus;

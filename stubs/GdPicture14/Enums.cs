@@ -33,7 +33,7 @@ namespace GdPicture14
 
     public enum PdfSignatureHash
     {
-        PdfSignatureHashSHA1,
+        PdfSignatureHashSHA256,
     }
 
     public enum PdfSignatureMode

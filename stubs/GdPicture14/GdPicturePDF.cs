@@ -298,7 +298,7 @@ namespace GdPicture14
 
         public GdPictureStatus SetSignatureHash(PdfSignatureHash hash)
         {
-            digest = PdfMessageDigestType.SHA1;
+            digest = PdfMessageDigestType.SHA256;
             return stat = GdPictureStatus.OK;
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text.RegularExpressions;
 using de.solleNix.paperCMD.Api.Setting;
 using de.solleNix.paperCMD.Api.Usage;
 using de.solleNix.paperCMD.Api.Usage.Setting;
@@ -145,6 +146,8 @@ namespace paperCMD.Tests.Usage
                 var signedPdf = System.Text.Encoding.ASCII.GetString(pdf.Files.Single());
                 Assert.StartsWith("%PDF", signedPdf);
                 Assert.Contains("/ByteRange", signedPdf);
+                // The signature's digest is SHA-256 (2.16.840.1.101.3.4.2.1 in DER).
+                Assert.Contains("0609608648016503040201", Regex.Match(signedPdf, "/Contents *<([0-9A-Fa-f]+)>").Groups[1].Value.ToUpperInvariant());
                 int id = gdp.CreateGdPictureImageFromStream(new MemoryStream(tiff.Files.Single()));
                 Assert.Equal(2, gdp.GetPageCount(id));
                 // The TIFF's signature verifies against its hash with the certificate stored beside it.
