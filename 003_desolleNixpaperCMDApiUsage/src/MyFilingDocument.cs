@@ -343,8 +343,8 @@ namespace de.solleNix.paperCMD.Api.Usage
         }
 
         /// <summary>
-        /// Loads the built TIFF as an image, signs it and saves it back into documentStream with
-        /// the configured compression.
+        /// Loads the built TIFF as an image, signs it and saves it with the configured compression
+        /// in place of documentStream. If signing fails the unsigned stream is kept.
         /// </summary>
         private GdPictureStatus SignTiff()
         {
@@ -358,32 +358,38 @@ namespace de.solleNix.paperCMD.Api.Usage
             GdPictureStatus gdPictureStatus = gdp.GetStat();
             if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
             gdPictureStatus = DocumentSigner.Sign(imageId, Filing.FilingSetting.SigningSetting, gdp);
 
-            // Only PDFCorruptedOrUnsupported stops here. Any other signing status continues to the
-            // save.
-            if (gdPictureStatus == GdPictureStatus.PDFCorruptedOrUnsupported)
+            // If signing fails the unsigned stream is kept.
+            if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
-            // The signed image replaces the unsigned one.
-            documentStream.SetLength(0);
-            gdPictureStatus = gdp.TiffSaveAsMultiPageFile(imageId, documentStream, Filing.FileHandling.FileCompression.ToTiffCompression());
+            // The signed image is written to a stream of its own, as the image was loaded from
+            // documentStream, and replaces the unsigned one once closed.
+            var signedStream = new MemoryStream();
+            gdPictureStatus = gdp.TiffSaveAsMultiPageFile(imageId, signedStream, Filing.FileHandling.FileCompression.ToTiffCompression());
             if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
             gdPictureStatus = gdp.TiffCloseMultiPageFile(imageId);
             if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
+            documentStream.Dispose();
+            documentStream = signedStream;
             return gdp.ReleaseGdPictureImage(imageId);
         }
 

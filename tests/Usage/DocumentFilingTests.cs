@@ -173,5 +173,21 @@ namespace paperCMD.Tests.Usage
                     key.Clear();
             }
         }
+
+        [Fact]
+        public void SigningATiffWithoutItsCertificateFails()
+        {
+            // The store is there, but not the configured certificate: the failure is reported.
+            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+                store.Open(OpenFlags.ReadWrite);
+            Filing tiff = new Filing("tiff") { FilingSetting = { NeedsSigning = true, SigningSetting = { SignatureCertificateThumbPrint = "00" } } };
+            using (var document = new MyFilingDocument(tiff, gdp, folder, folder, DateTime.Now, DateTime.Now, "test"))
+            {
+                int id = new ImageProcessor(gdp, folder).Add(Page());
+                gdp.TiffSaveAsMultiPageFile(id, document.documentStream, TiffCompression.TiffCompressionLZW);
+                gdp.TiffCloseMultiPageFile(id);
+                Assert.Equal(GdPictureStatus.CertificateNotFound, document.Sign());
+            }
+        }
     }
 }
