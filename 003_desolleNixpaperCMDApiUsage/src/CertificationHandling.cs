@@ -1,5 +1,6 @@
 namespace de.solleNix.paperCMD.Api.Usage
 {
+    using System;
     using System.Security.Cryptography;
     using System.Security.Cryptography.X509Certificates;
     using NLog;
@@ -33,7 +34,7 @@ namespace de.solleNix.paperCMD.Api.Usage
             {
                 RSACryptoServiceProvider key = (RSACryptoServiceProvider)certificates[0].PrivateKey;
             }
-            catch (CryptographicException)
+            catch (Exception ex) when (ex is CryptographicException || ex is InvalidCastException || ex is NotSupportedException)
             {
                 return null;
             }
