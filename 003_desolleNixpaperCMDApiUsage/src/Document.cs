@@ -331,6 +331,12 @@ namespace de.solleNix.paperCMD.Api.Usage
 
                     currentOcredPdf.ReplaceImage(pageImageResolutionName, imageId, false);
                     ocredDocuments.Add(new OcredDocument(f.FilingSetting.OCRLanguage, currentOcredPdf));
+
+                    // The OCR'd PDF now belongs to its OcredDocument, so the next language is OCR'd
+                    // in a PDF of its own.
+                    currentOcredPdf.OcrPagesDone -= this.CurrentOcredPdf_OcrPagesDone;
+                    currentOcredPdf = new GdPicturePDF();
+                    currentOcredPdf.OcrPagesDone += this.CurrentOcredPdf_OcrPagesDone;
                 }
 
                 parentPdf.ReplaceImage(pageImageResolutionName, imageId, false);
@@ -353,6 +359,7 @@ namespace de.solleNix.paperCMD.Api.Usage
             }
             finally
             {
+                ocredDocuments.ForEach(o => o?.Dispose());
                 ocredDocuments.Clear();
 
                 // also release parent image
@@ -454,6 +461,7 @@ namespace de.solleNix.paperCMD.Api.Usage
                     }
 
                     this.pages.Clear();
+                    this.m_OCRCompletedEvent[0].Dispose();
                 }
 
                 this.disposedValue = true;
