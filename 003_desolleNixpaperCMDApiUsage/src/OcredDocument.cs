@@ -5,7 +5,7 @@ namespace de.solleNix.paperCMD.Api.Usage
 {
     /// <summary>
     /// Pairs a PDF with the OCR language used for it. The PDF passed in replaces the default
-    /// instance, and the object takes ownership of it.
+    /// instance, which is released, and the object takes ownership of it.
     /// </summary>
     public class OcredDocument : IDisposable
     {
@@ -21,6 +21,7 @@ namespace de.solleNix.paperCMD.Api.Usage
         public OcredDocument(OCRLanguage language, GdPicturePDF pdf)
         {
             OCRLanguage = language;
+            Pdf.Dispose();
             Pdf = pdf;
         }
 
