@@ -289,7 +289,15 @@ namespace de.solleNix.paperCMD.Api.Usage
             // The status of Clone is not checked, so a failed copy shows up later in ReplaceImages
             // or the save.
             Clone(pdf, out _pdf);
-            ReplaceImages(_pdf, imageIds);
+            try
+            {
+                ReplaceImages(_pdf, imageIds);
+            }
+            catch
+            {
+                _pdf.Dispose();
+                throw;
+            }
 
             _pdf.SaveToStream(documentStream);
             GdPictureStatus result = _pdf.CloseDocument();
@@ -320,6 +328,11 @@ namespace de.solleNix.paperCMD.Api.Usage
             pdf = new GdPicturePDF();
             documentStream.Position = 0;
             GdPictureStatus result = pdf.LoadFromStream(documentStream, false);
+            if (result != GdPictureStatus.OK)
+            {
+                return result;
+            }
+
             using (var signedOutputStream = new MemoryStream())
             {
                 result = DocumentSigner.Sign(pdf, Filing.FilingSetting.SigningSetting, signedOutputStream, String.Empty);
@@ -490,7 +503,12 @@ namespace de.solleNix.paperCMD.Api.Usage
             int topDownId = default(int);
             await System.Threading.Tasks.Task.Run(new Action(() =>
             {
-                topDownId = TopDown(imageId);
+                // The imaging instance is shared by all pages and filings, so one page at a time
+                // uses it.
+                lock (gdp)
+                {
+                    topDownId = TopDown(imageId);
+                }
             })).ConfigureAwait(false);
 
             return topDownId;
