@@ -289,7 +289,15 @@ namespace de.solleNix.paperCMD.Api.Usage
             // The status of Clone is not checked, so a failed copy shows up later in ReplaceImages
             // or the save.
             Clone(pdf, out _pdf);
-            ReplaceImages(_pdf, imageIds);
+            try
+            {
+                ReplaceImages(_pdf, imageIds);
+            }
+            catch
+            {
+                _pdf.Dispose();
+                throw;
+            }
 
             _pdf.SaveToStream(documentStream);
             GdPictureStatus result = _pdf.CloseDocument();
@@ -320,6 +328,11 @@ namespace de.solleNix.paperCMD.Api.Usage
             pdf = new GdPicturePDF();
             documentStream.Position = 0;
             GdPictureStatus result = pdf.LoadFromStream(documentStream, false);
+            if (result != GdPictureStatus.OK)
+            {
+                return result;
+            }
+
             using (var signedOutputStream = new MemoryStream())
             {
                 result = DocumentSigner.Sign(pdf, Filing.FilingSetting.SigningSetting, signedOutputStream, String.Empty);
@@ -343,8 +356,8 @@ namespace de.solleNix.paperCMD.Api.Usage
         }
 
         /// <summary>
-        /// Loads the built TIFF as an image, signs it and saves it back into documentStream with
-        /// the configured compression.
+        /// Loads the built TIFF as an image, signs it and saves it with the configured compression
+        /// in place of documentStream. If signing fails the unsigned stream is kept.
         /// </summary>
         private GdPictureStatus SignTiff()
         {
@@ -358,32 +371,38 @@ namespace de.solleNix.paperCMD.Api.Usage
             GdPictureStatus gdPictureStatus = gdp.GetStat();
             if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
             gdPictureStatus = DocumentSigner.Sign(imageId, Filing.FilingSetting.SigningSetting, gdp);
 
-            // Only PDFCorruptedOrUnsupported stops here. Any other signing status continues to the
-            // save.
-            if (gdPictureStatus == GdPictureStatus.PDFCorruptedOrUnsupported)
+            // If signing fails the unsigned stream is kept.
+            if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
-            // The signed image replaces the unsigned one.
-            documentStream.SetLength(0);
-            gdPictureStatus = gdp.TiffSaveAsMultiPageFile(imageId, documentStream, Filing.FileHandling.FileCompression.ToTiffCompression());
+            // The signed image is written to a stream of its own, as the image was loaded from
+            // documentStream, and replaces the unsigned one once closed.
+            var signedStream = new MemoryStream();
+            gdPictureStatus = gdp.TiffSaveAsMultiPageFile(imageId, signedStream, Filing.FileHandling.FileCompression.ToTiffCompression());
             if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
             gdPictureStatus = gdp.TiffCloseMultiPageFile(imageId);
             if (gdPictureStatus != GdPictureStatus.OK)
             {
+                gdp.ReleaseGdPictureImage(imageId);
                 return gdPictureStatus;
             }
 
+            documentStream.Dispose();
+            documentStream = signedStream;
             return gdp.ReleaseGdPictureImage(imageId);
         }
 
@@ -484,7 +503,12 @@ namespace de.solleNix.paperCMD.Api.Usage
             int topDownId = default(int);
             await System.Threading.Tasks.Task.Run(new Action(() =>
             {
-                topDownId = TopDown(imageId);
+                // The imaging instance is shared by all pages and filings, so one page at a time
+                // uses it.
+                lock (gdp)
+                {
+                    topDownId = TopDown(imageId);
+                }
             })).ConfigureAwait(false);
 
             return topDownId;
