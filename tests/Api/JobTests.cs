@@ -33,6 +33,22 @@ namespace paperCMD.Tests.Api
         }
 
         [Fact]
+        public void PipelineCompletesAndTakesTheNextBatchWhenASubscriberThrows()
+        {
+            var api = BehindGate.Api(Pages.Setting());
+            var results = new ConcurrentBag<AnalyzeResult>();
+            api.AnalyzeItemFinished += (s, e) => { results.Add(e.Result); throw new System.InvalidOperationException("subscriber"); };
+
+            Assert.True(api.Post(api.Processor().Add(Pages.Page(100, 100))));
+            Assert.True(api.Post(api.Processor().Add(Pages.Page(120, 100))));
+            Assert.True(System.Threading.Tasks.Task.Run(() => api.Complete()).Wait(30000));
+
+            Assert.True(api.Post(api.Processor().Add(Pages.Page(140, 100))));
+            api.Complete();
+            Assert.Equal(3, results.Count);
+        }
+
+        [Fact]
         public void EraseMarkerPaintsTheFoundMarkerOutWhenTheSettingRemovesMarkers()
         {
             foreach (var erase in new[] { true, false })

@@ -243,7 +243,16 @@ namespace de.solleNix.paperCMD.Api
                 }
 
                 var result = new AnalyzeResult(interimResult, this.processor, this.CreateSeparationTemplate(imageId, this.separationTemplateSetting));
-                this.OnFinished(result);
+                // A throwing subscriber must not fault the block: the read block could then hand on
+                // nothing more, never complete, and Complete would wait forever.
+                try
+                {
+                    this.OnFinished(result);
+                }
+                catch (Exception e)
+                {
+                    logger.Error(e);
+                }
 
             });
 
