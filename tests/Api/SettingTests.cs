@@ -39,6 +39,17 @@ namespace paperCMD.Tests.Api
             // A null colour keeps its slot; a file that cannot be loaded leaves the accelerator empty.
             Assert.Null(engine.ValidColors[0]);
             Assert.Equal(0, engine.ValidColors[1].AccelImageID);
+
+            // A file name that is not rooted is taken from the program's folder.
+            var name = System.Guid.NewGuid() + ".tif";
+            using (var processor = new InternalImageProcessor())
+                processor.SaveAsTIFF(processor.CreateNewPictureImage(1024, 512, 32, Color.Black), Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, name));
+            try
+            {
+                var relative = new Setting(new DetectionSetting(), new[] { new MarkerColor(0, name) }).ToPaperCMDSetting();
+                Assert.NotEqual(0, relative.ValidColors[0].AccelImageID);
+            }
+            finally { File.Delete(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, name)); }
         }
     }
 }

@@ -51,7 +51,7 @@ namespace de.solleNix.paperCMD.Api.Setting
 
 		/// <summary>
 		/// The accelerator image name is set before LoadAccelerator because loading reads it from
-		/// the definition.
+		/// the definition; a name that is not rooted is taken from the program's folder.
 		/// </summary>
 		private static ColorDefinition GetByPath(string fileName, IImageProcessor processor)
 		{
@@ -60,7 +60,7 @@ namespace de.solleNix.paperCMD.Api.Setting
 				AccelImageName = fileName
 			};
 
-			retVal.LoadAccelerator(processor, null);
+			retVal.LoadAccelerator(processor, System.AppDomain.CurrentDomain.BaseDirectory);
 			return retVal;
 		}
 	}
