@@ -11,9 +11,9 @@ namespace de.solleNix.paperCMD.Api
   {
     /// <summary>
     /// Copies length bytes from src to dest with no bounds check; both pointers must cover at least
-    /// that many bytes.
+    /// that many bytes. CopyMemory is only a header macro; kernel32 exports RtlMoveMemory.
     /// </summary>
-    [DllImport("Kernel32.dll", EntryPoint = "CopyMemory")]
+    [DllImport("Kernel32.dll", EntryPoint = "RtlMoveMemory")]
     public static extern void CopyMemory(IntPtr dest, IntPtr src, uint length);
   }
 }
