@@ -192,6 +192,6 @@ namespace de.solleNix.paperCMD.Api {
 
         private static char[] s_checkedChars = Enumerable.ToArray(Enumerable.Distinct(Enumerable.Concat(GdpGraphicsHelper.GetAllNumbers(), GdpGraphicsHelper.GetAllLowerCasedLetters())));
 
-        private static char[] s_invalidChars = Enumerable.ToArray(Enumerable.Distinct(Enumerable.Concat(GdpGraphicsHelper.GetAllNumbers(), GdpGraphicsHelper.GetAllLowerCasedLetters())));
+        private static char[] s_invalidChars = Enumerable.ToArray(Enumerable.Distinct(GdpGraphicsHelper.GetAllLowerCasedLetters()));
     }
 }
