@@ -59,6 +59,9 @@ namespace paperCMD.Tests.Api
 
                 Assert.Equal(PictureStatus.OK, processor.RotateAngleBackColor(clone, 90, Color.White));
                 Assert.Equal(new[] { 5, 30 }, new[] { processor.GetWidth(clone), processor.GetHeight(clone) });
+                // Turning back by -270 degrees keeps the image on its canvas.
+                Assert.Equal(PictureStatus.OK, processor.RotateAngleBackColor(clone, -270, Color.White));
+                Assert.Equal(Color.Red.ToArgb(), Pages.Pixel(processor, clone, 15, 2).ToArgb());
 
                 Assert.Equal(PictureStatus.OK, processor.CropTop(id, 20));
                 Assert.Equal(PictureStatus.OK, processor.CropLeft(id, 10));
@@ -75,10 +78,47 @@ namespace paperCMD.Tests.Api
                 Assert.Equal(PictureStatus.OK, processor.GetPixelArrayByte(loaded, ref read, 0, 0, 4, 2));
                 Assert.Equal(data, read);
                 Assert.Equal(0, processor.CreatePictureImageFromFile(file + ".missing"));
+                // Raw pixels keep the resolution they are given.
+                var raw = processor.Add(new byte[4 * 2 * 3], new Size(4, 2), 24, 150, 200);
+                Assert.Equal(new[] { 200f, 150f }, new[] { processor.GetHorizontalResolution(raw), processor.GetVerticalResolution(raw) });
 
                 Assert.Equal(PictureStatus.OK, processor.ConvertTo1Bpp(id, 128));
                 Assert.Equal(1, processor.GetBitDepth(id));
+                // A black-and-white page is cloned and cropped bit by bit; rotating it is refused and leaves it whole.
+                int black = Color.Black.ToArgb(), white = Color.White.ToArgb();
+                var oneBit = processor.CreateClonedPictureImageArea(id, 25, 0, 10, 8);
+                using (var bitmap = processor.GetBitmap(oneBit))
+                    Assert.Equal(new[] { black, white, white }, new[] { bitmap.GetPixel(4, 4), bitmap.GetPixel(5, 4), bitmap.GetPixel(4, 5) }.Select(c => c.ToArgb()));
+                Assert.Equal(PictureStatus.OK, processor.CropLeft(id, 25));
+                Assert.Equal(PictureStatus.UnsupportedPixelFormat, processor.RotateAngleBackColor(id, 90, Color.White));
+                using (var bitmap = processor.GetBitmap(id))
+                    Assert.Equal(new[] { black, white }, new[] { bitmap.GetPixel(4, 4), bitmap.GetPixel(5, 4) }.Select(c => c.ToArgb()));
             }
+
+            // The black-and-white copy leaves the image it is made from as it is.
+            using (var image = new de.solleNix.paperCMD.Api.Image(Pages.Page(20, 10, new Rectangle(0, 0, 5, 5))))
+            {
+                image.ConvertTo1Bpp(128).Dispose();
+                using (var bitmap = image.Bitmap)
+                    Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void OneBitPagesKeepTheirPalette()
+        {
+            // Pages scanned min-is-white hold white at index 0.
+            var page = new Bitmap(16, 4, PixelFormat.Format1bppIndexed);
+            page.SetResolution(96, 96);
+            var palette = page.Palette;
+            palette.Entries[0] = Color.White;
+            palette.Entries[1] = Color.Black;
+            page.Palette = palette;
+
+            var id = ImageCache.Add(page);
+            using (var bitmap = ImageCache.GetBitmap(id))
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(3, 2).ToArgb());
+            ImageCache.ReleaseImage(id);
         }
 
         [Fact]

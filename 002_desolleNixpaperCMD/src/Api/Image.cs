@@ -136,12 +136,17 @@ internal sealed class Image : IDisposable
          }
          bitmap.UnlockBits(data);
          bitmap.SetResolution(HorizontalResolution, VerticalResolution);
+         if (BitDepth == 1)
+         {
+            bitmap.Palette = palette;
+         }
          return bitmap;
       }
    }
 
    private static readonly Logger logger = LogManager.GetCurrentClassLogger();
    private Bitmap lockedBitmap;
+   private ColorPalette palette;
    private bool isDisposed;
 
    #region Constructors And Destructors
@@ -167,7 +172,8 @@ internal sealed class Image : IDisposable
    private void AssignProperties(Bitmap bitmap, Rectangle rect)
    {
       // Works on a copy, so the caller keeps ownership of the passed bitmap and may dispose it
-      // right after.
+      // right after. The copy it replaces is disposed once the new one is locked.
+      var previousBitmap = lockedBitmap;
       lockedBitmap = SafeClone(bitmap);
 
       Width = rect.Width;
@@ -190,6 +196,7 @@ internal sealed class Image : IDisposable
       VerticalResolution = bitmap.VerticalResolution;
       HorizontalResolution = bitmap.HorizontalResolution;
       Pixelformat = bitmap.PixelFormat;
+      palette = lockedBitmap.Palette;
 
       // Locking only rect means Scan0 points at the rectangle's top-left pixel, not at the bitmap
       // origin.
@@ -204,6 +211,7 @@ internal sealed class Image : IDisposable
       {
         Scanlines[index] = _BitmapData.Scan0 + (index * st);
       }
+      previousBitmap?.Dispose();
    }
 
    private Bitmap SafeClone(Bitmap bitmap)
@@ -253,6 +261,12 @@ internal sealed class Image : IDisposable
       {
          throw new ArgumentOutOfRangeException("yDestination");
       }
+      // Graphics cannot draw on an indexed bitmap, so a 1 bpp image is refused before it is
+      // unlocked.
+      if (BitDepth == 1)
+      {
+         return PictureStatus.UnsupportedPixelFormat;
+      }
       // Graphics cannot draw on a bitmap whose bits are locked, so the lock is released here and
       // taken again by AssignProperties below.
       UnlockBitmap();
@@ -272,6 +286,10 @@ internal sealed class Image : IDisposable
 
    public PictureStatus DrawPictureImage(Image source, int x, int y, int width, int height, System.Drawing.Drawing2D.InterpolationMode interpolationMode)
    {
+      if (BitDepth == 1)
+      {
+         return PictureStatus.UnsupportedPixelFormat;
+      }
       UnlockBitmap();
       using (var gr = Graphics.FromImage(lockedBitmap))
       {
@@ -361,6 +379,10 @@ internal sealed class Image : IDisposable
    /// </summary>
    public PictureStatus RotateAngleBackColor(float angle, Color backColor)
    {
+      if (BitDepth == 1)
+      {
+         return PictureStatus.UnsupportedPixelFormat;
+      }
       var newRect = CalculateDimension(angle);
       UnlockBitmap();
       var drawImage = new Bitmap((int)newRect.Width, (int)newRect.Height, Pixelformat);
@@ -386,12 +408,16 @@ internal sealed class Image : IDisposable
    /// </summary>
    private RectangleF CalculateDimension(float angle)
    {
-      // Normalizes the angle into (-360, 180]; e.g. 270 becomes -90, which picks the negative
-      // branch below.
+      // Normalizes the angle into [-180, 180]; e.g. 270 becomes -90, which picks the negative
+      // branch below, and -270 becomes 90.
       angle %= 360f;
       if (angle > 180f)
       {
          angle -= 360f;
+      }
+      else if (angle < -180f)
+      {
+         angle += 360f;
       }
       var angleRadian = (angle * Math.PI) / 180.0;
       var cos = (float)Math.Abs(Math.Sin(angleRadian));
@@ -472,9 +498,14 @@ internal sealed class Image : IDisposable
    private void ConvertTo32bppArgb()
    {
       UnlockBitmap();
-      // new Bitmap(Bitmap) creates a 32bpp ARGB copy, and AssignProperties adopts that format.
+      // new Bitmap(Bitmap) creates a 32bpp ARGB copy, and AssignProperties adopts that format;
+      // the copy takes no resolution of its own, so the image's is set on it.
       using (var tmp = new Bitmap(lockedBitmap))
       {
+         if (HorizontalResolution > 0 && VerticalResolution > 0)
+         {
+            tmp.SetResolution(HorizontalResolution, VerticalResolution);
+         }
          AssignProperties(tmp);
       }
    }
@@ -509,7 +540,6 @@ internal sealed class Image : IDisposable
                var G = row[cxHelper + 1];
                var R = row[cxHelper + 2];
 
-               byte gray = 0xff;
                if (0.2126 * R + 0.7152 * G + 0.0722 * B > threshold)
                    actByte += (byte)x;
                
@@ -524,12 +554,6 @@ internal sealed class Image : IDisposable
                {
                    x = x >> 1;
                }
-               
-               // Each source pixel is overwritten with white as it is read, so this Image is
-               // changed as a side effect.
-               row[cxHelper] = gray; //B
-               row[cxHelper + 1] = gray; //G
-               row[cxHelper + 2] = gray; //R
            }
            // Writes the last partial byte of a row whose width is not a multiple of eight.
            if (x != 128)
@@ -591,11 +615,41 @@ internal sealed class Image : IDisposable
       CopyRegionIntoImage(Bitmap, rect, clonedBitmap, new Rectangle(0, 0, rect.Width, rect.Height));
       ClearBitmap();
       AssignProperties(clonedBitmap);
+      clonedBitmap.Dispose();
       return PictureStatus.OK;
    }
 
-   private static void CopyRegionIntoImage(Bitmap srcBitmap, Rectangle srcRegion, Bitmap destBitmap, Rectangle destRegion)
+   private static unsafe void CopyRegionIntoImage(Bitmap srcBitmap, Rectangle srcRegion, Bitmap destBitmap, Rectangle destRegion)
    {
+      // Graphics cannot draw on an indexed bitmap, so a 1 bpp region is copied bit by bit, with
+      // its palette; the part past the source's edge keeps index 0.
+      if (destBitmap.PixelFormat == PixelFormat.Format1bppIndexed)
+      {
+         var part = Rectangle.Intersect(srcRegion, new Rectangle(0, 0, srcBitmap.Width, srcBitmap.Height));
+         var srcData = srcBitmap.LockBits(new Rectangle(0, 0, srcBitmap.Width, srcBitmap.Height), ImageLockMode.ReadOnly, srcBitmap.PixelFormat);
+         var destData = destBitmap.LockBits(new Rectangle(0, 0, destBitmap.Width, destBitmap.Height), ImageLockMode.ReadWrite, destBitmap.PixelFormat);
+         for (var y = part.Top; y < part.Bottom; y++)
+         {
+            var srcRow = (byte*)srcData.Scan0 + (y * srcData.Stride);
+            var destRow = (byte*)destData.Scan0 + ((y - srcRegion.Y + destRegion.Y) * destData.Stride);
+            for (var x = part.Left; x < part.Right; x++)
+            {
+               var destX = x - srcRegion.X + destRegion.X;
+               if ((srcRow[x / 8] & (0x80 >> (x % 8))) != 0)
+               {
+                  destRow[destX / 8] |= (byte)(0x80 >> (destX % 8));
+               }
+               else
+               {
+                  destRow[destX / 8] &= (byte)~(0x80 >> (destX % 8));
+               }
+            }
+         }
+         destBitmap.UnlockBits(destData);
+         srcBitmap.UnlockBits(srcData);
+         destBitmap.Palette = srcBitmap.Palette;
+         return;
+      }
       using (var grD = Graphics.FromImage(destBitmap))
       {
          grD.DrawImage(srcBitmap, destRegion, srcRegion, GraphicsUnit.Pixel);
@@ -638,6 +692,11 @@ internal sealed class Image : IDisposable
       if ((y < 0) || (y >= Height))
       {
          throw new ArgumentOutOfRangeException("y");
+      }
+      // A 1 bpp row holds eight pixels a byte, which this byte write would overwrite.
+      if (BitDepth == 1)
+      {
+         return PictureStatus.UnsupportedPixelFormat;
       }
       var bytes = (int)BitDepth / 8;
       var row = (byte*)Scanlines[y].ToPointer();

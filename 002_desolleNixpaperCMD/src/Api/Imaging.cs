@@ -74,12 +74,13 @@ namespace de.solleNix.paperCMD.Api
         }
 
         /// <summary>
-        /// Copies the raw pixel buffer into a new bitmap of the same size, format and resolution,
-        /// so the result does not depend on the source or its file.
+        /// Copies the raw pixel buffer into a new bitmap of the same size, format, palette and
+        /// resolution, so the result does not depend on the source or its file.
         /// </summary>
         internal static Bitmap DeepClone(Bitmap bitmap, PixelFormat pixelFormat)
         {
             var rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+            var palette = bitmap.Palette;
             var bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadOnly, pixelFormat);
             try
             {
@@ -97,6 +98,11 @@ namespace de.solleNix.paperCMD.Api
                 {
                     clonedBitmap.UnlockBits(bitmapData2);
                 }
+
+                // Indexed pixels are palette indices, which show the right colours only with the
+                // source's palette.
+                if ((pixelFormat & PixelFormat.Indexed) != 0)
+                    clonedBitmap.Palette = palette;
 
                 // Mono's GDI+ writes TIFF files without a resolution and reads them back as 0 dpi,
                 // which SetResolution refuses.

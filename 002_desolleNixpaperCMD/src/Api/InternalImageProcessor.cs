@@ -64,6 +64,7 @@ namespace de.solleNix.paperCMD.Api
                 default:
                     throw new ArgumentException(@"Only 24 or 32-bit are allowed", nameof(bitDepth));
             }
+            bmp.SetResolution(horizontalResolution, verticalResolution);
 
             var id = Add(bmp);
 
