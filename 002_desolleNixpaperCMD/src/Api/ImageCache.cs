@@ -152,16 +152,17 @@ public static class ImageCache
       {
          return 0;
       }
+      string filePath = null;
       try
       {
          // Ids start at 1, so 0 can mean failure.
          var id = Interlocked.Increment(ref currentId);
 
          // The count is checked without a lock, so concurrent adds can go slightly past the limit.
-         if (images.Count > maxCachedBitmaps)
+         if (images.Count >= maxCachedBitmaps)
          {
             // A GUID file name with CreateNew ensures an existing file is never overwritten.
-            var filePath = Path.Combine(tempPath, string.Concat(Guid.NewGuid().ToString(), ".tif"));
+            filePath = Path.Combine(tempPath, string.Concat(Guid.NewGuid().ToString(), ".tif"));
             using (var stream = new FileStream(filePath, FileMode.CreateNew))
             {
                var encoderParameters = GetEncoderParameters(GetBitDepth(bitmap));
@@ -180,6 +181,11 @@ public static class ImageCache
       {
          logger.Error(ex);
          Console.WriteLine(ex.Message);
+         // A spill file that could not be written completely is not kept.
+         if (filePath != null)
+         {
+            File.Delete(filePath);
+         }
       }
       return 0;
    }
@@ -211,8 +217,12 @@ public static class ImageCache
       var images = Imaging.OpenFile(fileName);
       foreach (var image in images)
       {
-         // A page that fails to add appears in the list as id 0.
-         ids.Add(Add(image));
+         // A page that fails to add appears in the list as id 0. The cache keeps its own copy or
+         // file, so the page is disposed.
+         using (image)
+         {
+            ids.Add(Add(image));
+         }
       }
       return ids;
    }

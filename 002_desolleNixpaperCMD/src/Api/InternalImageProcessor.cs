@@ -74,7 +74,7 @@ namespace de.solleNix.paperCMD.Api
             // for an incomplete image.
             if (lastStatus != PictureStatus.OK)
             {
-                ImageCache.ReleaseImage(id);
+                ReleaseImage(id);
                 return 0;
             }
 
@@ -298,10 +298,12 @@ namespace de.solleNix.paperCMD.Api
         {
             try
             {
-                // Only the first page is kept, yet all pages are decoded and cloned first.
-                var bitmap = Imaging.OpenFile(filename).ToList()[0];
-                lastStatus = PictureStatus.OK;
-                return Add(bitmap);
+                // Only the first page is read; the cache keeps its own copy of it.
+                using (var bitmap = Imaging.OpenFile(filename).First())
+                {
+                    lastStatus = PictureStatus.OK;
+                    return Add(bitmap);
+                }
             }
             catch (ArgumentNullException)
             {
@@ -418,6 +420,11 @@ namespace de.solleNix.paperCMD.Api
         public double GetWidthInches(int imageId)
         {
             var img = ImageCache.GetImage(imageId);
+            if (img == null)
+            {
+                lastStatus = PictureStatus.InvalidParameter;
+                return 0;
+            }
             return img.Width / img.HorizontalResolution;
         }
 
@@ -449,6 +456,12 @@ namespace de.solleNix.paperCMD.Api
             var image = new Bitmap(width, height);
 
             var bmp = ImageCache.GetBitmap(imageId);
+            if (bmp == null)
+            {
+                image.Dispose();
+                lastStatus = PictureStatus.InvalidParameter;
+                return 0;
+            }
 
             image.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
 
@@ -464,9 +477,8 @@ namespace de.solleNix.paperCMD.Api
             // Disposes the bitmap returned by the cache once it has been drawn.
             bmp.Dispose();
 
-            // This id goes straight to ImageCache and is not tracked, so Dispose does not release
-            // it.
-            return ImageCache.Add(image);
+            // The id is tracked like every other, so Dispose releases it.
+            return Add(image);
         }
 
         /// <summary>
@@ -477,7 +489,11 @@ namespace de.solleNix.paperCMD.Api
         public int GetStride(int imageId)
         {
             var img = ImageCache.GetImage(imageId);
-            Debug.Assert(img != null, "img != null");
+            if (img == null)
+            {
+                lastStatus = PictureStatus.InvalidParameter;
+                return 0;
+            }
             return img.Stride;
         }
     }
