@@ -392,6 +392,7 @@ namespace de.solleNix.paperCMD.Api
 				// moves start forward through its ref parameter.
 				while ((x = GetXwithGreyValue(start, xEnd, xStep, yStart, offset, true)) > -1) {
 					offset = 1;
+					hit = false;
 					// Tries the scan row and the rows just above and below it, so a marker edge
 					// that is one pixel off the line is still traced.
 					for (int i = yStart - 1; i < yStart + 2; i += 1) {
@@ -452,6 +453,7 @@ namespace de.solleNix.paperCMD.Api
 				// bounds.
 				while ((y = GetYwithGreyValue(cursor, yEnd, yStep, xStart, offset, true)) > -1) {
 					offset = 1;
+					hit = false;
 					for (int i = xStart - 1; i < xStart + 2; i += 1) {
 						contour = PointSearch(i, y, intMargin, 0, ref start, ref cursor, true);
 						if (contour.Count >= minPoints && contour.Count <= intMaxContourPoints) {

@@ -130,7 +130,11 @@ namespace de.solleNix.paperCMD.HCL
             }
 
             // A nonzero return from GetPixelArrayByte is treated as failure.
-            if (P.GetPixelArrayByte(pcID, ref SimilarRGB, 0, 0, 1024, 512) != 0) return 0;
+            if (P.GetPixelArrayByte(pcID, ref SimilarRGB, 0, 0, 1024, 512) != 0)
+            {
+                P.ReleaseImage(pcID);
+                return 0;
+            }
             return pcID;
         }
 
@@ -151,8 +155,9 @@ namespace de.solleNix.paperCMD.HCL
             }
             P.SetPixelArrayByte(pcID, SimilarRGB, 0, 0, 1024, 512);
             // SaveAsTIFF returning 0 means success. The id is returned so later saves reuse the
-            // image, and 0 signals failure.
+            // image, and 0 signals failure; an image created here is then released.
             if (P.SaveAsTIFF(pcID, FileName) == 0) return pcID;
+            if (ImageID == 0) P.ReleaseImage(pcID);
             return 0;
         }
         #endregion
