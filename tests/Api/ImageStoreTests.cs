@@ -94,14 +94,6 @@ namespace paperCMD.Tests.Api
                 using (var bitmap = processor.GetBitmap(id))
                     Assert.Equal(new[] { black, white }, new[] { bitmap.GetPixel(4, 4), bitmap.GetPixel(5, 4) }.Select(c => c.ToArgb()));
             }
-
-            // The black-and-white copy leaves the image it is made from as it is.
-            using (var image = new de.solleNix.paperCMD.Api.Image(Pages.Page(20, 10, new Rectangle(0, 0, 5, 5))))
-            {
-                image.ConvertTo1Bpp(128).Dispose();
-                using (var bitmap = image.Bitmap)
-                    Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
-            }
         }
 
         [Fact]

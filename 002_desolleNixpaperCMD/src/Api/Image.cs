@@ -540,6 +540,7 @@ internal sealed class Image : IDisposable
                var G = row[cxHelper + 1];
                var R = row[cxHelper + 2];
 
+               byte gray = 0xff;
                if (0.2126 * R + 0.7152 * G + 0.0722 * B > threshold)
                    actByte += (byte)x;
                
@@ -554,6 +555,12 @@ internal sealed class Image : IDisposable
                {
                    x = x >> 1;
                }
+               
+               // Each source pixel is overwritten with white as it is read, so this Image is
+               // changed as a side effect.
+               row[cxHelper] = gray; //B
+               row[cxHelper + 1] = gray; //G
+               row[cxHelper + 2] = gray; //R
            }
            // Writes the last partial byte of a row whose width is not a multiple of eight.
            if (x != 128)
