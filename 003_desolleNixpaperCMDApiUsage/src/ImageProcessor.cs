@@ -390,8 +390,8 @@ namespace de.solleNix.paperCMD.Api.Usage
         }
 
         /// <summary>
-        /// Returns 0 when the pixels can't be set; the image created here is then released. The
-        /// resolution arguments are not used.
+        /// Returns 0 when the pixels can't be set; the image created here is then released.
+        /// Otherwise the image takes the given resolution.
         /// </summary>
         public int Add(byte[] imageData, Size size, int bitDepth, float verticalResolution, float horizontalResolution)
         {
@@ -401,6 +401,11 @@ namespace de.solleNix.paperCMD.Api.Usage
             if (r != GdPictureStatus.OK)
             {
                 processor.ReleaseGdPictureImage(id);
+            }
+            else
+            {
+                processor.SetHorizontalResolution(id, horizontalResolution);
+                processor.SetVerticalResolution(id, verticalResolution);
             }
             return r == GdPictureStatus.OK ? id : 0;
         }

@@ -230,6 +230,13 @@ namespace paperCMD.Tests.Usage
         }
 
         [Fact]
+        public void RawPixelsKeepTheResolutionTheyAreGiven()
+        {
+            int id = processor.Add(new byte[4 * 2 * 3], new Size(4, 2), 24, 150, 200);
+            Assert.Equal(new[] { 200f, 150f }, new[] { gdp.GetHorizontalResolution(id), gdp.GetVerticalResolution(id) });
+        }
+
+        [Fact]
         public void AnOcrEngineThatNeverRanIsDisposedTwiceWithoutFailing()
         {
             var ocr = new ImageProcessorPlus(folder, new OCRSetting());
