@@ -489,6 +489,7 @@ namespace de.solleNix.paperCMD.Api
         public int GetStride(int imageId)
         {
             var img = ImageCache.GetImage(imageId);
+            Debug.Assert(img != null, "img != null");
             if (img == null)
             {
                 lastStatus = PictureStatus.InvalidParameter;
